@@ -4,7 +4,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Unity.Netcode;
-using GameMaster;
 
 public class PartieChakraKarma_Multi : NetworkBehaviour
 {
@@ -326,7 +325,7 @@ public class PartieChakraKarma_Multi : NetworkBehaviour
             StartCoroutine(ActiveVfx(8, 0));
             if (!IsServer)
             {
-                int carteATransmettre = GestionCartes.Instance.AjouterCarteParNom(nomCarte);
+                GestionCartes.Carte carteATransmettre = GestionCartes.Instance.AjouterCarteParNom(nomCarte);
                 GestionCartes.Instance.joueurs[playerId].AjouterCarteALaMain(carteATransmettre);
             }
             PartieLive_Multi.Instance.AfficherMainDuJoueur(nbCartes, true);

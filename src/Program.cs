@@ -1,0 +1,16 @@
+using UnityEngine;
+
+// Le démarrage : la liste des scènes du build (index, nom, constructeur), puis la scène 0.
+public static class Program
+{
+    public static void RegisterScenes()
+    {
+        Engine.RegisterScene(0, "Gogyo_Menu", Menu.Build);
+    }
+
+    public static void Main(string[] args)
+    {
+        RegisterScenes();
+        Driver.Run();
+    }
+}
