@@ -74,11 +74,20 @@ public static class Menu
             Make<TMP_InputField>("Reg_Confirm", register.transform), Make<TMP_InputField>("Reg_Email", register.transform),
         });
         Set(textLogin, "Reset_inputField", Make<TMP_InputField>("Reset_Email", forget.transform));
+        foreach (var (panel, texts) in new[] { (login, "plancheLogin pseudoPlaceholder passwordPlaceholder remember buttonRegister infoBulle"),
+            (register, "plancheRegister pseudo2Placeholder password2Placeholder passwordconfirmPlaceholder emailPlaceholder infoBulleRegister"),
+            (forget, "forget_question forget_oui forget_non") })
+            foreach (var name in texts.Split(' ')) Set(textLogin, name, Make<TextMeshProUGUI>(name, panel.transform));
         Set(textLogin, "bad", Go("bad", register.transform, active: false));
         Set(textLogin, "Planches", planches);
         Set(textLogin, "Bloc_Texte", blocTexte);
         Set(textLogin, "Boutons_Ronds", boutonsRonds);
         Set(textLogin, "Boutons_Ronds_Back", boutonsRondsBack);
+        Button("Bouton_Register", login.transform, () => { login.SetActive(false); register.SetActive(true); });
+        Button("Bouton_Login", register.transform, () => { register.SetActive(false); login.SetActive(true); });
+        Button("Bouton_Forget", login.transform, () => { forget.SetActive(true); textLogin.Load_Reset(); });
+        Button("Bouton_Oui", forget.transform, textLogin.Appel_Reset);
+        Button("Bouton_Non", forget.transform, () => forget.SetActive(false));
         gm.registerGo = Button("registerGo", canvas, () => { loginAll.SetActive(true); textLogin.DisplayTextLogin(); });
 
         // Solo : choix du nombre d'adversaires et du héros.

@@ -261,7 +261,8 @@ namespace UnityEngine
             {
                 if (condition()) return true;
                 Step(dt);
-                if (UnityEngine.Networking.UnityWebRequest.Pending > 0) System.Threading.Thread.Sleep(2);
+                // Le temps de jeu ne dépasse pas le temps réel tant qu'une requête web est en cours.
+                System.Threading.SpinWait.SpinUntil(() => UnityEngine.Networking.UnityWebRequest.Pending == 0, TimeSpan.FromSeconds(dt));
             }
             return condition();
         }

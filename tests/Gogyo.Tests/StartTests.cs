@@ -12,12 +12,12 @@ public class StartTests
         Assert.False(game.Find("Canvas_Menu/Login").activeSelf);
         game.Wait(0.8f);
         Assert.True(game.Find("Canvas_Menu/Login").activeInHierarchy);
-        Assert.Equal("connexion", game.Find<TextMeshProUGUI>("Canvas_Menu/Login/plancheLogin").text);
-        Assert.Equal("se souvenir de moi", game.Find<TextMeshProUGUI>("Canvas_Menu/Login/remember").text);
+        Assert.Equal("connexion", game.Find<TextMeshProUGUI>("Canvas_Menu/Login/login/plancheLogin").text);
+        Assert.Equal("se souvenir de moi", game.Find<TextMeshProUGUI>("Canvas_Menu/Login/login/remember").text);
 
         game.Do("call Parametres.DisplayFlag");
         game.Do("call Affiche_TextLogin.DisplayTextLogin");
-        Assert.Equal("login", game.Find<TextMeshProUGUI>("Canvas_Menu/Login/plancheLogin").text);
-        Assert.Equal("remember me", game.Find<TextMeshProUGUI>("Canvas_Menu/Login/remember").text);
+        Assert.Equal("login", game.Find<TextMeshProUGUI>("Canvas_Menu/Login/login/plancheLogin").text);
+        Assert.Equal("remember me", game.Find<TextMeshProUGUI>("Canvas_Menu/Login/login/remember").text);
     }
 }

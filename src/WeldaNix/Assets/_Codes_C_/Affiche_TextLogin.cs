@@ -280,6 +280,7 @@ public class Affiche_TextLogin : MonoBehaviour
                         if (toggleSouvenir.isOn)
                         {
                             GameManager.Instance.BDD_souvenir = true;
+                            GameManager.Instance.Sauvegarde_Souvenir();
                         }
                         Planches.SetActive(true);
                         Bloc_Texte.SetActive(false);
