@@ -19,7 +19,7 @@ public static class Menu
         Set(sons, "musicTracks", Assets<AudioClip>("music", 7));
         Set(sons, "soundTracks", Assets<AudioClip>("sound", 24));
         foreach (var clip in Get<AudioClip[]>(sons, "soundTracks")) clip.length = 1f;
-        root.AddComponent<GestionCartes>();
+        root.AddComponent<GestionCartes>().cartesInspector = Cartes.Build(root.transform);
         var positions = root.AddComponent<GestionPositions>();
         var list = Get<System.Collections.Generic.List<GestionPositions.Position>>(positions, "positions");
         for (int cercle = 0; cercle < 5; cercle++)

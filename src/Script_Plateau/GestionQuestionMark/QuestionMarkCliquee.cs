@@ -41,7 +41,7 @@ public class QuestionMarkCliquee : MonoBehaviour
             //------------------
             //-- Ici on test l'apparition chait / Karma
             QuestionMarkCliquee questionMarkCliquee= hit.collider.gameObject.GetComponent<QuestionMarkCliquee>();
-            if (questionMarkCliquee == null || questionMarkCliquee.questionMarkData == null)
+            if (questionMarkCliquee != this || questionMarkCliquee.questionMarkData == null)
             {
                 return;
             }

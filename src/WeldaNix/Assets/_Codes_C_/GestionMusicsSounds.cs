@@ -227,6 +227,7 @@ public class GestionMusicsSounds : MonoBehaviour
         int remainingPoints = 5;
         // 3 ou 4 éléments différents à faire avancer d'abord
         int nbElements = random.Next(3, 5);
+        nbElements = Math.Min(nbElements, elementsDispo.FindAll(e => Instance.chakraDispo[e] <= nbJoueurs).Count);
         List<int> selectedElements = new List<int>();
         while (selectedElements.Count < nbElements)
         {
