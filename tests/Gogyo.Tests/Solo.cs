@@ -12,20 +12,23 @@ public static class Solo
     public static GestionCartes.Joueur Adv(int hero) => GestionCartes.Instance.joueurs[Array.IndexOf(Gm.G_Player, hero)];
 
     /// <summary>Du menu au plateau : nombre de joueurs, héros (0 = bois, qui joue en premier), mode (buttonSecret, buttonExtreme).</summary>
-    public static Game Start(int nb = 2, int hero = 0, string mode = null, int xp = 260, Game game = null)
+    public static Game Start(int nb = 2, int hero = 0, string mode = null, int? xp = 260, Game game = null)
     {
         game ??= new Game();
         game.Wait(1f);
-        Gm.G_XP = xp;
+        if (xp != null) Gm.G_XP = xp.Value;
+        int tours = Turns(game);
         game.Do("call Menu_SOLO.DisplayText 0");
         game.Do("call Menu_SOLO.DisplayCache");
         game.Do("call Menu_SOLO.ValideToggle");
         if (mode != null) game.Do("click Canvas_Menu/Solo/" + mode);
         game.Do($"click Canvas_Menu/Solo/nbPlayersGroup/Toggle_{nb}");
         game.Do($"call Menu_SOLO.DisplayPersoChoice {hero + 1}");
-        Assert.True(game.Until(() => game.Logged("C'est au joueur"), 10));
+        Assert.True(game.Until(() => Turns(game) > tours, 10));
         return game;
     }
+
+    static int Turns(Game game) { lock (game.Log) return game.Log.Count(l => l.StartsWith("C'est au joueur")); }
 
     /// <summary>Attend le tour du joueur humain (les adversaires jouent le leur).</summary>
     public static void MyTurn(Game game) =>
@@ -36,7 +39,11 @@ public static class Solo
     {
         foreach (var p in Pos.GetPositions()) p.Etat = 0;
         foreach (var (hero, code) in joueurs) Place(hero, code);
-        foreach (var c in chakras) Pos.ChangeEtat(c / 12, c % 12, 1);
+        foreach (var c in chakras)
+        {
+            Pos.ChangeEtat(c / 12, c % 12, 1);
+            if (GameObject.Find("Decor/Chakras").transform.Find(c.ToString()) == null) PartieLive.Instance.RestitueChakra(c / 12, c % 12);
+        }
     }
 
     public static void Place(int hero, int code)

@@ -168,3 +168,57 @@ public class SoloTests
         Assert.NotEqual(Vector3.zero, game.Find("Decor/Players/Player_0/Anim_Outline").transform.localPosition);
     }
 }
+
+// Victoire avec l'XP envoyée au serveur, retour au menu, et reprise d'une partie laissée en cours.
+public class SoloVictoryTests : IClassFixture<ApiServer>
+{
+    public SoloVictoryTests(ApiServer api) { }
+
+    static bool Scene(int index) => UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex == index;
+
+    [Fact]
+    public void VictorySendsXpBackToMenuThenAnUnfinishedGameResumes()
+    {
+        using var game = new Game();
+        game.Wait(1f);
+        const string reg = "Canvas_Menu/Login/login_register/", con = "Canvas_Menu/Login/login/";
+        game.Do("click " + con + "Bouton_Register");
+        foreach (var (f, v) in new[] { ("Reg_Pseudo", "Sora"), ("Reg_Password", "secret"), ("Reg_Confirm", "secret"), ("Reg_Email", "sora@example.org") })
+            game.Do($"type {reg}{f} {v}");
+        game.Do("call Affiche_TextLogin.Appel_Register");
+        Assert.True(game.Until(() => game.Find(con.TrimEnd('/')).activeSelf, 10));
+        game.Do($"type {con}Con_Email sora@example.org");
+        game.Do($"type {con}Con_Password secret");
+        game.Do("call Affiche_TextLogin.Appel_Connected");
+        Assert.True(game.Until(() => Gm.BDD_id > 0, 10));
+
+        Start(game: game, xp: null);
+        MyTurn(game);
+        foreach (var e in new[] { 1, 2, 3, 4 }) Moi.RecupererChakra(e, 0);
+        Board(new() { [0] = 0 }, 2);
+        Hand(game, "Yang1", "Yang2", "Yin1", "Yang3", "Yang4");
+        Card(game, "Yang1");
+        ClickMark(game, 1);
+        Assert.True(Gm.G_Victory);
+        Assert.True(game.Until(() => game.Logged("XP mis à jour avec succès !"), 10));
+        Assert.Equal(2, Gm.G_XP);
+        game.Do($"click {Ui}Bouton_Menu");
+        Assert.True(game.Until(() => Scene(0), 10));
+        Assert.False(Gm.G_PartieEnCours);
+
+        Start(game: game, xp: null);
+        MyTurn(game);
+        Hand(game, "Yang1", "Yang2", "Yin1", "Yang3", "Yang4");
+        Card(game, "Yang2");
+        ClickMark(game, Marks(game)[0]);
+        int ici = Where(0);
+        game.Do($"click {Ui}Bouton_Menu");
+        Assert.True(game.Until(() => Scene(0), 10));
+        Assert.True(Gm.G_PartieEnCours);
+        game.Do("call Transition.ResumeGame");
+        Assert.True(game.Until(() => Scene(1) && game.Find(Ui + "Panel_Main").transform.childCount == 4, 10));
+        Assert.Equal(ici, Where(0));
+        Assert.Equal(new[] { "Yang1", "Yin1", "Yang3", "Yang4" }, Moi.Main.Select(c => c.Nom));
+        Assert.Equal(2, game.Log.Count(l => l.StartsWith("Deck créé")));
+    }
+}
