@@ -36,11 +36,13 @@ public static class Menu
         gm.badConnexion_txt.text = "bad connexion";
         gm.badConnexion_txt.enabled = false;
 
-        Make<Camera>("Main Camera").tag = "MainCamera";
+        var camera = Make<Camera>("Main Camera");
+        camera.tag = "MainCamera";
         Make<UnityEngine.EventSystems.EventSystem>("EventSystem");
 
         // ---- Le menu
         var canvas = Make<Canvas>("Canvas_Menu").transform;
+        canvas.GetComponent<Canvas>().worldCamera = camera;
 
         var transition = Make<Transition>("Transition", canvas);
         var planches = Go("Planches", canvas, active: false);
@@ -119,6 +121,9 @@ public static class Menu
         var panelXP = Go("Panel_XP", canvas, active: false);
         var xp = panelXP.AddComponent<Affiche_Text_XP>();
         Set(xp, "cadenas_OnOff", Objects("cadenas", 7, panelXP.transform));
+        Set(xp, "bouton_fb", Button("bouton_fb", panelXP.transform, xp.Clic_fb));
+        Set(xp, "bouton_insta", Button("bouton_insta", panelXP.transform, xp.Clic_insta));
+        Button("Bouton_Buy", panelXP.transform, xp.OpenItchio);
         Set(xp, "bouton_back", Button("bouton_back", panelXP.transform, () => panelXP.SetActive(false)));
         Button("Bouton_XP", canvas, () => { panelXP.SetActive(true); xp.DisplayText(0); xp.DisplayXP(); xp.DisplayCadenasOnOff(); });
 
@@ -152,19 +157,26 @@ public static class Menu
         circle.onValueChanged.AddListener(_ => param.OnToggleValueChanged());
         Set(param, "karmaToggle", karma);
         Set(param, "circleToggle", circle);
+        Button("Bouton_Flag", panelParam.transform, param.DisplayFlag);
+        Button("Bouton_Close", panelParam.transform, param.CloseParam);
         Button("Bouton_Param", canvas, param.OpenParam);
 
         // Aide, zoom, bouton Quitter, décor et curseur de manette.
         var explain = Make<Affiche_TextExplain>("Affiche_TextExplain", canvas);
-        Set(explain, "Canvas_Explain", Go("Canvas_Explain", explain.transform, active: false));
+        var canvasExplain = Go("Canvas_Explain", explain.transform, active: false);
+        Set(explain, "Canvas_Explain", canvasExplain);
+        foreach (var name in "XP_Txt Param_Txt Credits_Txt Tuto_Txt Multi_Txt Solo_Txt Exit_Txt".Split(' ')) Set(explain, name, Make<TextMeshProUGUI>(name, canvasExplain.transform));
+        Set(explain, "buttonToDisable", Button("Bouton_Gogyo", canvas, explain.DisplayTextExplain));
         Set(Make<Zoom>("Zoom", canvas), "tableau", Objects("tableau", 10, canvas));
-        var quit = Go("Bouton_Quit", canvas);
+        var quit = Button("Bouton_Quit", canvas).gameObject;
         quit.AddComponent<Animator>();
-        quit.AddComponent<Image>();
-        Set(quit.AddComponent<Bouton_Scale>(), "cible", quit.GetComponent<Image>());
+        var scale = quit.AddComponent<Bouton_Scale>();
+        Set(scale, "cible", quit.GetComponent<Image>());
+        quit.GetComponent<Button>().onClick.AddListener(scale.QuitGame);
         Make<CherryTree>("CherryTree", canvas).cherryTreeAni = Make<Animator>("cherryTreeAni", canvas);
         Make<CircleRotate>("CircleRotate", canvas);
-        Make<HoverButton>("HoverButton", canvas);
+        var hover = Button("Bouton_Credits", canvas).gameObject.AddComponent<HoverButton>();
+        Set(hover, "originalIndex", hover.transform.GetSiblingIndex());
 
         var mouse = Go("VirtualMouse", canvas);
         mouse.AddComponent<VirtualMouseInput>();

@@ -66,7 +66,7 @@ namespace UnityEngine
         public bool loop, mute, playOnAwake;
         float startedAt = -1;
         public bool isPlaying => clip != null && startedAt >= 0 && (loop || Time.time < startedAt + clip.length);
-        public void Play() { startedAt = Time.time; }
+        public void Play() { startedAt = Time.time; if (clip != null) Engine.Print("♪ " + name + " : " + clip.name + " (volume " + volume.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture) + ")"); }
         public void Stop() { startedAt = -1; }
         public void Pause() { startedAt = -1; }
         public void PlayOneShot(AudioClip c, float v = 1) { }

@@ -103,8 +103,19 @@ namespace UnityEngine
             Input.mouseDown.Add(0);
             if (g.GetComponent<Collider>() != null) return;
             var e = new PointerEventData(EventSystem.current) { position = pos, pointerPress = g };
+            // La souris passe d'abord sur l'objet (sortie du précédent, entrée sur celui-ci), puis le sélectionne.
+            if (hovered != g)
+            {
+                if (hovered) ExecuteEvents.Execute(hovered, e, ExecuteEvents.pointerExitHandler);
+                ExecuteEvents.Execute(g, e, ExecuteEvents.pointerEnterHandler);
+                hovered = g;
+            }
+            if (g.GetComponent<Selectable>() != null) EventSystem.current.SetSelectedGameObject(g);
             if (!ExecuteEvents.Execute(g, e, ExecuteEvents.pointerClickHandler)) Engine.Print("(rien à cliquer sur " + Path(g) + ")");
         }
+
+        static GameObject hovered;
+        internal static void Clear() => hovered = null;
 
         // ---------------- Chemins : "parent/enfant", "nom#2" pour le deuxième frère du même nom.
         public static string Path(GameObject g)
@@ -123,13 +134,17 @@ namespace UnityEngine
             return found ?? throw new ArgumentException("pas d'objet " + path);
         }
 
-        /// <summary>Les textes et champs de saisie actifs de la scène, avec leurs chemins.</summary>
+        /// <summary>Les textes, champs de saisie, bascules et curseurs actifs de la scène, avec leurs chemins.</summary>
         public static void Show()
         {
             foreach (var g in Engine.AllObjects().Where(g => g.activeInHierarchy))
             {
                 var input = g.GetComponent<TMP_InputField>();
                 if (input != null) { Engine.Print("[saisie] " + Path(g) + " = \"" + input.text + "\""); continue; }
+                var toggle = g.GetComponent<Toggle>();
+                if (toggle != null) Engine.Print("[bascule] " + Path(g) + " = " + (toggle.isOn ? "on" : "off") + (toggle.interactable ? "" : " (verrouillée)"));
+                var slider = g.GetComponent<Slider>();
+                if (slider != null) Engine.Print("[curseur] " + Path(g) + " = " + slider.value.ToString(CultureInfo.InvariantCulture));
                 var text = g.GetComponent<TMP_Text>();
                 if (text != null && text.enabled && text.text != "" && (g.transform.parent == null || g.transform.parent.GetComponent<TMP_InputField>() == null))
                     Engine.Print(Path(g) + " = \"" + text.text.Replace("\n", "\\n") + "\"");

@@ -39,7 +39,7 @@ namespace UnityEngine
             foreach (var g in objects) { g.destroyed = true; foreach (var c in g.components) c.destroyed = true; }
             objects.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear(); building.Clear();
             pendingLoad = null; isBuilding = false; QuitRequested = false; frameCount = 0; time = unscaledTime = deltaTime = 0;
-            ActiveScene = new Scene(-1, ""); Input.Clear(); SceneManager.ClearEvents();
+            ActiveScene = new Scene(-1, ""); Input.Clear(); SceneManager.ClearEvents(); Driver.Clear();
         }
 
         static IEnumerable<MonoBehaviour> Behaviours(GameObject root) =>

@@ -17,7 +17,7 @@ public class AccountTests : IClassFixture<ApiServer>
         return game;
     }
 
-    static void Register(Game game, string pseudo, string email, string password)
+    internal static void Register(Game game, string pseudo, string email, string password)
     {
         game.Do("click " + Con + "Bouton_Register");
         game.Do($"type {Reg}Reg_Pseudo {pseudo}");
@@ -28,7 +28,7 @@ public class AccountTests : IClassFixture<ApiServer>
         Assert.True(game.Until(() => game.Find(Con.TrimEnd('/')).activeSelf, 10));
     }
 
-    static void Login(Game game, string email, string password)
+    internal static void Login(Game game, string email, string password)
     {
         game.Do($"type {Con}Con_Email {email}");
         game.Do($"type {Con}Con_Password {password}");
