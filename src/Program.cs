@@ -6,6 +6,7 @@ public static class Program
     public static void RegisterScenes()
     {
         Engine.RegisterScene(0, "Gogyo_Menu", Menu.Build);
+        Engine.RegisterScene(2, "Gogyo_Multi_Menu", Lobby.Build);
     }
 
     public static void Main(string[] args)

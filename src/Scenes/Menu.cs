@@ -51,7 +51,7 @@ public static class Menu
         Set(transition, "Bloc_Texte", blocTexte);
         Set(transition, "Boutons_Ronds", boutonsRonds);
         Set(transition, "Boutons_Ronds_Back", boutonsRondsBack);
-        var multi = Button("button_Multi", canvas);
+        var multi = Button("button_Multi", canvas, transition.StartMulti);
         multi.enabled = false;
         Set(transition, "button_Multi", multi);
         Set(transition, "cache_Multi", Go("cache_Multi", multi.transform));
