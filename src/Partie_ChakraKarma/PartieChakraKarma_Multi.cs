@@ -723,7 +723,7 @@ public class PartieChakraKarma_Multi : NetworkBehaviour
                     else
                     {
                         Preparation_Karma_Vol(2);
-                        PartieLive.Instance.RetourMenuAnimation(false);
+                        PartieLive_Multi.Instance.RetourMenuAnimation(false);
                         BlocUI_Joueur();
                     }
                 }
