@@ -13,6 +13,7 @@ public static class Menu
         // ---- Racines gardées d'une scène à l'autre : GameManager et l'écran de chargement.
         var root = Go("GameManager", ui: false);
         var gm = root.AddComponent<GameManager>();
+        gm.G_Player = new int[5];   // un héros par joueur (5 au plus) : le plateau réseau le lit avant de le remplir
         var sons = root.AddComponent<GestionMusicsSounds>();
         Set(sons, "musicSource", Make<AudioSource>("musicSource", root.transform));
         Set(sons, "soundSource", Make<AudioSource>("soundSource", root.transform));

@@ -290,7 +290,12 @@ namespace Unity.Netcode
         }
 
         // ---------------- Envois
-        static readonly JsonSerializerOptions json = new JsonSerializerOptions { IncludeFields = true };
+        static readonly JsonSerializerOptions json = new JsonSerializerOptions { IncludeFields = true, Converters = { new Vector3Json() } };
+        class Vector3Json : System.Text.Json.Serialization.JsonConverter<Vector3>
+        {
+            public override Vector3 Read(ref Utf8JsonReader r, Type t, JsonSerializerOptions o) { var a = JsonSerializer.Deserialize<float[]>(ref r); return new Vector3(a[0], a[1], a[2]); }
+            public override void Write(Utf8JsonWriter w, Vector3 v, JsonSerializerOptions o) => JsonSerializer.Serialize(w, new[] { v.x, v.y, v.z });
+        }
 
         internal static object ToWire(object v) => v is FixedString64Bytes || v is FixedString512Bytes ? v.ToString() : v;
         internal static object FromWire(JsonElement e, Type t) =>
