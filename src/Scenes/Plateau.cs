@@ -116,7 +116,7 @@ public static class Plateau
         Set(live, "panel_defausse", Go("Panel_Defausse", canvas).transform);
         Set(live, "panel_choix", Go("Panel_Choix", canvas).transform);
         Set(live, "trash_main", Go("Trash_Main", canvas, active: false).transform);
-        Set(live, "panel_ADV", Go("Panel_ADV", canvas, active: false).transform);  // "SUPPRIMER" : la main de l'adversaire, cachée
+        if (live is PartieLive) Set(live, "panel_ADV", Go("Panel_ADV", canvas, active: false).transform);  // "SUPPRIMER" : la main de l'adversaire, cachée (solo seulement)
         Set(live, "cardDisplay", Make<TextMeshProUGUI>("Explain_Txt", canvas));
         var planche = Make<Animator>("Planche_Point", canvas);
         Set(live, "totPointsScale", planche);

@@ -42,5 +42,6 @@ foreach (var type in module.GetTypes())
         foreach (var i in code) il.InsertBefore(first, i);
         count++;
     }
+if (count == 0) return;
 module.Write(new WriterParameters { WriteSymbols = module.HasSymbols });
 Console.WriteLine($"RpcWeaver: {count} RPC methods rewritten in {Path.GetFileName(path)}");

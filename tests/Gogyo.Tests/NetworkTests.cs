@@ -8,7 +8,7 @@ public class NetworkTests : IClassFixture<ApiServer>
 {
     const string L = "Canvas_Multi/";
 
-    static Game Lobby(string name)
+    internal static Game Lobby(string name)
     {
         Net.Account(name);
         var game = new Game();
@@ -69,5 +69,341 @@ public class NetworkTests : IClassFixture<ApiServer>
         game.Do("click " + L + "Bouton_Retour");
         Assert.True(game.Until(() => SceneManager.GetActiveScene().name == "Gogyo_Menu", 10));
         Assert.True(Unity.Netcode.NetworkManager.Singleton == null);
+    }
+}
+
+// Deux parties lancées : l'hôte ici, le client dans un second processus (127.0.0.1, un port libre).
+public class NetworkGameTests : IClassFixture<ApiServer>
+{
+    const string B = "Canvas_Plateau/";
+    static int count;
+    static GameManager G => GameManager.Instance;
+    static List<GestionCartes.Carte> Main(int joueur) => GestionCartes.Instance.joueurs[joueur].Main;
+    static string Pseudo(Game game, int joueur) => game.Find<TMP_Text>($"Decor/Players/Player_{G.G_Player[joueur]}/Pseudo").text;
+
+    // Le salon : l'hôte choisit 2 joueurs et le mode, le client rejoint 127.0.0.1 ; le plateau se charge chez les deux.
+    static (Game host, Peer client) Start(int mode, out string h, out string c)
+    {
+        h = "Hote" + ++count; c = "Client" + count;
+        Net.Account(c);
+        var client = new Peer();
+        Net.ToLobby(client, c);
+        var host = NetworkTests.Lobby(h);
+        int port = Net.FreePort();
+        host.Do("toggle Canvas_Multi/uno/nbPlayersGroup/Toggle_2 on");
+        host.Do("click Canvas_Multi/uno/Bouton_Hote");
+        host.Do("type Canvas_Multi/uno/portInputField " + port);
+        host.Do("click Canvas_Multi/duo/Mode_" + mode);
+        Assert.True(client.Until("scene 2 Gogyo_Multi_Menu"));
+        client.Do("type Canvas_Multi/uno/ipInputField 127.0.0.1");
+        client.Do("type Canvas_Multi/uno/portInputField " + port);
+        var status = host.Find<TMP_Text>("Canvas_Multi/statusText");
+        client.Do("click Canvas_Multi/uno/Bouton_Client");
+        Assert.True(Net.Until(() => status.text.Contains("Total joueurs : 2/2\n Nombre requis atteint, lancement de la scène...")));
+        Assert.True(client.Until("Main du joueur 1 créée avec 5 cartes"));
+        string name = c;
+        Assert.True(Net.Until(() => SceneManager.GetActiveScene().name == "Gogyo_Multi_Plateau" && Pseudo(host, 1) == name));
+        return (host, client);
+    }
+
+    // Une carte qui fait avancer ou reculer.
+    static string Move(int joueur) => Main(joueur).First(k => k.Valeur != 0).Nom;
+
+    [Fact]
+    public void HostAndJoinShareTheSetUpPlayTurnsOverTheNetworkAndEndTogether()
+    {
+        var (host, client) = Start(0, out var h, out var c);
+        using var _ = host;
+        using var __ = client;
+        // Même plateau : les héros, la main du client, les pseudos.
+        Assert.True(client.Logged($"Joueur : {G.G_Player[1]}"));
+        Assert.True(client.Logged("Groupe 1: " + string.Join(", ", Main(1).Select(k => k.Nom))));
+        Assert.Equal(h, Pseudo(host, 0));
+        client.Mark();
+        client.Do("show");
+        Assert.True(client.Until($"Decor/Players/Player_{G.G_Player[0]}/Pseudo = \"{h}\""));
+
+        // Tour de l'hôte : une carte, un déplacement ; le client voit la défausse et les points.
+        Assert.Equal(0, Initialise_Game_Multi.Instance.N_JoueurActif.Value);
+        var carte = Move(0);
+        int points = 5 - Main(0).First(k => k.Nom == carte).Points;
+        host.Do($"click {B}Panel_Main/Card_{carte}(Clone)");
+        var marks = host.Find("Decor/Question_Marks").transform;
+        Assert.True(Net.Until(() => marks.childCount > 0, 5));
+        host.Do("click Decor/Question_Marks/" + marks.GetChild(0).name);
+        Assert.True(Net.Until(() => G.G_PointsparTour == points, 5));
+        client.Mark();
+        client.Do("wait 1");
+        client.Do("show");
+        Assert.True(client.Until($"{B}Panel_Defausse/Card_{carte}(Clone)/Card_1"));
+        Assert.True(client.Logged($"{B}Planche_Point/Points_Txt = \"{points}\""));
+
+        // Fin du tour : le client joue à son tour, l'hôte voit sa carte et son déplacement.
+        EndHostTurn(host, client);
+        Assert.Equal(5, Main(0).Count);
+        int heros = G.G_Player[1];
+        var avant = GestionPositions.Instance.GetPositions().First(p => p.Etat == heros + 2);
+        var carteClient = Move(1);
+        ClientMoves(client, carteClient);
+        Assert.True(Net.Until(() => host.Find($"{B}Panel_Defausse").transform.Cast<Transform>().Any(t => t.name == $"Card_{carteClient}(Clone)"), 15));
+        Assert.True(Net.Until(() => GestionPositions.Instance.GetPositions().First(p => p.Etat == heros + 2) != avant, 10));
+        client.Do($"click {B}Bouton_FinDeTour");
+        Assert.True(Net.Until(() => Initialise_Game_Multi.Instance.N_JoueurActif.Value == 0 && Main(1).Count == 5, 15));
+
+        // Quitter avant la fin : la question, puis les deux reviennent au menu.
+        client.Mark();
+        host.Do("call Transition_Plateau.RetourMenu");
+        Assert.Equal("Voulez-vous mettre fin à la partie réseau ?", host.Find<TMP_Text>(B + "Transition_Plateau/Fin_Partie/questionTxt").text);
+        host.Do($"click {B}Transition_Plateau/Fin_Partie/Bouton_Oui");
+        Assert.True(Net.Until(() => SceneManager.GetActiveScene().name == "Gogyo_Menu", 10));
+        client.Do("wait 2");
+        client.Do("scene");
+        Assert.True(client.Until("scene 0 Gogyo_Menu"));
+    }
+
+    // Place le joueur à deux cases d'un chakra (par les appels réseau du jeu, sur les deux pairs) et lui donne un Yang1.
+    static GestionPositions.Position NearChakra(Game host, int joueur)
+    {
+        var all = GestionPositions.Instance.GetPositions();
+        var chakra = all.First(p => p.Etat == 1 && p.CaseIndex >= 2 && all.Count(q => q.Cercle == p.Cercle && q.CaseIndex == p.CaseIndex - 1 && q.Etat == 0) == 1
+            && all.First(q => q.Cercle == p.Cercle && q.CaseIndex == p.CaseIndex - 2).Etat == 0 && !new[] { 4, 6, 9 }.Contains(p.CaseIndex - 2) && !new[] { 4, 6, 9 }.Contains(p.CaseIndex - 1));
+        int etat = G.G_Player[joueur] + 2;
+        var ici = all.First(p => p.Etat == etat);
+        PartieLive_Multi.Instance.ChangeEtatNetwork(ici.Cercle, ici.CaseIndex, 0);
+        PartieLive_Multi.Instance.ChangeEtatNetwork(chakra.Cercle, chakra.CaseIndex - 2, etat);
+        Assert.True(Net.Until(() => all.First(p => p.Etat == etat).CaseIndex == chakra.CaseIndex - 2, 5));
+        return chakra;
+    }
+
+    // Cette carte entre dans la main de l'hôte (à la place de la dernière si elle est pleine).
+    static void Give(Game host, string carte)
+    {
+        var k = GestionCartes.Instance.AjouterCarteParNom(carte);
+        if (Main(0).Count < 5) Main(0).Add(k); else Main(0)[4] = k;
+        PartieLive_Multi.Instance.EffacerMainDuJoueur(0);
+        host.Wait(0.1f);
+    }
+
+    static void PlayTo(Game host, string carte, GestionPositions.Position cible)
+    {
+        var marks = host.Find("Decor/Question_Marks").transform;
+        host.Do($"click {B}Panel_Main/Card_{carte}(Clone)");
+        Assert.True(Net.Until(() => marks.childCount > 0, 5));
+        var qm = marks.Cast<Transform>().Select(t => t.GetComponent<QuestionMarkCliquee>())
+            .First(q => q.questionMarkData.Tmpcercle == cible.Cercle && q.questionMarkData.Tmpcaseindex == cible.CaseIndex - 1);
+        host.Do("click Decor/Question_Marks/" + qm.name);
+    }
+
+    // L'hôte a déjà ces chakras (types), puis en prend un sur le plateau par un vrai déplacement.
+    static GestionPositions.Position CollectAndWin(Game host, Func<int, bool> dejaPris)
+    {
+        var chakra = NearChakra(host, 0);
+        var moi = GestionCartes.Instance.joueurs[0];
+        for (int t = 0; t < 5; t++) if (dejaPris(t) && t != chakra.Cercle) moi.RecupererChakra(t, 1);
+        Give(host, "Yang1");
+        PlayTo(host, "Yang1", chakra);
+        Assert.True(Net.Until(() => moi.ObtenirNombreDeChakrasParType(chakra.Cercle) > 0 && G.G_Victory, 10));
+        return chakra;
+    }
+
+    [Fact]
+    public void CollectingTheLastElementWinsOnBothPeersThenBothGoBackToTheMenu()
+    {
+        var (host, client) = Start(0, out var h, out var c);
+        using var _ = host;
+        using var __ = client;
+        var chakra = CollectAndWin(host, t => true);
+        Assert.Equal(0, GestionPositions.Instance.ObtenirEtat(chakra.Cercle, chakra.CaseIndex));
+        var gagnant = PartieLive_Multi.Instance.DisplayleBonElementNetwork(G.G_Player[0]);
+        client.Mark();
+        client.Do("wait 2");
+        client.Do("show");
+        Assert.True(client.Until($"{B}Explain_Txt = \"Le joueur {gagnant} gagne la partie !\""));
+        Assert.True(client.Logged($"{B}Kuns_IA/Kun_IA_{G.G_Player[0]}/Chakra_{chakra.Cercle} = \"1\""));
+
+        client.Mark();
+        host.Do($"click {B}Bouton_Menu");
+        Assert.True(Net.Until(() => SceneManager.GetActiveScene().name == "Gogyo_Menu", 10));
+        client.Do("wait 2");
+        client.Do("scene");
+        Assert.True(client.Until("scene 0 Gogyo_Menu"));
+    }
+
+    [Fact]
+    public void SecretAndExtremeModesReachTheClientAndDecideTheVictory()
+    {
+        // Secret : le client reçoit le mode et les objectifs ; l'hôte gagne en remplissant les siens.
+        var (host, client) = Start(1, out _, out _);
+        using (host)
+        using (client)
+        {
+            Assert.True(G.G_Secret);
+            var objectif = GestionMusicsSounds.Instance.GetObjectifSecret(1);
+            client.Mark();
+            client.Do($"click {B}Secret_All/Bouton_Secret");
+            client.Do("show");
+            foreach (var o in objectif) Assert.True(client.Until($"{B}Secret/Secret_Txt_{o.Key} = \"{o.Value}\"", 10));
+            var miens = GestionMusicsSounds.Instance.GetObjectifSecret(0);
+            var moi = GestionCartes.Instance.joueurs[0];
+            foreach (var o in miens) for (int n = 0; n < o.Value; n++) moi.RecupererChakra(o.Key, 0);
+            Assert.Equal(5, PartieSecret.Instance.Test_Victory_Secret(0));
+            client.Mark();
+            CollectAndWin(host, t => false);
+            Assert.True(client.Until("musicSource : music_6", 10));                       // la musique de victoire
+            client.Mark();
+            client.Do("show");
+            foreach (var o in miens) Assert.True(client.Until($"{B}Secret/Secret_Txt_{o.Key} = \"{o.Value}\"", 10));
+        }
+
+        // Extrême : cinq éléments et une somme d'indices sous 10.
+        (host, client) = Start(2, out _, out _);
+        using (host)
+        using (client)
+        {
+            Assert.True(G.G_Extrem);
+            client.Mark();
+            client.Do($"click {B}Extrem_All/Bouton_Extrem");
+            client.Do("show");
+            Assert.True(client.Until($"{B}Extrem_All/Extrem_Txt = ", 10));
+            client.Mark();
+            CollectAndWin(host, t => true);
+            Assert.True(PartieSecret.Instance.Total_Extrem(0) < 10);
+            Assert.True(client.Until("musicSource : music_6", 10));
+            client.Mark();
+            client.Do("show");
+            Assert.True(client.Until($"{B}Kuns_IA/Extrem_Adv_{G.G_Player[0]}/Extrem_Txt = ", 10));
+        }
+    }
+
+    // L'hôte finit son tour, le client passe le sien.
+    // L'hôte finit son tour ; le client le voit commencer le sien.
+    static void EndHostTurn(Game host, Peer client)
+    {
+        client.Mark();
+        host.Do($"click {B}Bouton_FinDeTour");
+        Assert.True(Net.Until(() => Initialise_Game_Multi.Instance.N_JoueurActif.Value == 1, 10));
+        Assert.True(client.Until("[SERVER] Début du tour du joueur 1", 10));
+    }
+
+    // L'hôte finit son tour, le client passe le sien.
+    static void Turns(Game host, Peer client)
+    {
+        EndHostTurn(host, client);
+        client.Do($"click {B}Bouton_FinDeTour");
+        Assert.True(Net.Until(() => Initialise_Game_Multi.Instance.N_JoueurActif.Value == 0 && G.G_PointsparTour == 5, 10));
+        host.Wait(0.3f);
+    }
+
+    // Le client joue une carte puis clique le premier point d'interrogation que son écran montre.
+    static void ClientMoves(Peer client, string carte)
+    {
+        client.Mark();
+        client.Do($"click {B}Panel_Main/Card_{carte}(Clone)");
+        client.Do("wait 1");
+        client.Do("show");
+        Assert.True(client.Until("Decor/Question_Marks/", 10));
+        string line;
+        lock (client.Output) line = client.Output.Last(l => l.StartsWith("Decor/Question_Marks/"));
+        client.Do("click " + string.Join("/", line.Split('/').Take(3)));
+    }
+
+    static void Play(Game host, string carte) { Give(host, carte); host.Do($"click {B}Panel_Main/Card_{carte}(Clone)"); host.Wait(0.1f); }
+
+    static void Sees(Peer client, string text)
+    {
+        client.Mark();
+        client.Do("wait 1");
+        client.Do("show");
+        Assert.True(client.Until(text, 10), text);
+    }
+
+    // Le client joue une carte de déplacement qu'il a ; si pioche, l'hôte (qui distribue) met cette carte en haut de la pioche.
+    static void ClientTurn(Peer client, string pioche = null)
+    {
+        ClientMoves(client, Main(1).First(k => k.Valeur != 0 && !k.Nom.Contains("Main")).Nom);
+        Assert.True(Net.Until(() => Main(1).Count == 4, 10));
+        if (pioche != null) GestionCartes.Instance.deck.Insert(0, GestionCartes.Instance.AjouterCarteParNom(pioche));
+        client.Do("wait 1");
+        client.Do($"click {B}Bouton_FinDeTour");
+        Assert.True(Net.Until(() => Initialise_Game_Multi.Instance.N_JoueurActif.Value == 0 && Main(1).Count == 5, 10));
+        Net.Until(() => false, 0.5f);
+    }
+
+    [Fact]
+    public void StealAndKarmaCardsActOnBothPeers()
+    {
+        var (host, client) = Start(0, out _, out _);
+        using var g1 = host;
+        using var g2 = client;
+        var moi = GestionCartes.Instance.joueurs[0];
+        var lui = GestionCartes.Instance.joueurs[1];
+        int hh = G.G_Player[0], ch = G.G_Player[1];
+        string kun = $"click {B}Kuns_IA/Kun_IA_{ch}";
+        var marks = host.Find("Decor/Question_Marks").transform;
+
+        // Prendre un chakra, puis Restitution : il revient sur son cercle, chez les deux.
+        var chakra = NearChakra(host, 0);
+        Give(host, "Yang1");
+        PlayTo(host, "Yang1", chakra);
+        Assert.True(Net.Until(() => moi.ObtenirNombreDeChakrasParType(chakra.Cercle) == 1, 10));
+        Sees(client, $"{B}Kuns_IA/Kun_IA_{hh}/Chakra_{chakra.Cercle} = \"1\"");
+        Play(host, "Karma_Restitution");
+        host.Do($"click {B}Kun_Joueur/Element_{chakra.Cercle}");
+        Assert.True(Net.Until(() => marks.childCount > 0, 5));
+        var retour = marks.GetChild(0).GetComponent<QuestionMarkCliquee>().questionMarkData;
+        host.Do("click Decor/Question_Marks/" + marks.GetChild(0).name);
+        Assert.True(Net.Until(() => GestionPositions.Instance.ObtenirEtat(retour.Tmpcercle, retour.Tmpcaseindex) == 1, 10));
+        Assert.Equal(0, moi.NombreTotalDeChakras());
+        Sees(client, $"{B}Kuns_IA/Kun_IA_{hh}/Chakra_{chakra.Cercle} = \"0\"");
+        EndHostTurn(host, client);
+        ClientTurn(client);
+
+        // Une carte "Main" : déplacement puis vol d'une carte au client ; Transfert : les places s'échangent.
+        Play(host, "Yang1_Main");
+        host.Do("click Decor/Question_Marks/" + marks.GetChild(0).name);
+        host.Wait(1.5f);
+        host.Do(kun);
+        Assert.True(Net.Until(() => lui.Main.Count == 4 && moi.Main.Count == 5, 10));
+        Sees(client, $"{B}Panel_Defausse/Card_Yang1_Main(Clone)");
+        Assert.Equal(4, client.Count($"{B}Panel_Main/"));
+        var ici = GestionPositions.Instance.GetPositions().First(p => p.Etat == hh + 2);
+        var la = GestionPositions.Instance.GetPositions().First(p => p.Etat == ch + 2);
+        Play(host, "Karma_Transfert");
+        host.Do(kun);
+        Assert.True(Net.Until(() => ici.Etat == ch + 2 && la.Etat == hh + 2, 10));
+        host.Wait(2f);
+        EndHostTurn(host, client);
+        ClientTurn(client, pioche: "Yang1");
+
+        // Chacun prend un chakra (le client avec le Yang1 pioché) ; chacun voit celui de l'autre.
+        chakra = NearChakra(host, 0);
+        Give(host, "Yang1");
+        PlayTo(host, "Yang1", chakra);
+        Assert.True(Net.Until(() => moi.ObtenirNombreDeChakrasParType(chakra.Cercle) > 0, 10));
+        Sees(client, $"{B}Kuns_IA/Kun_IA_{hh}/Chakra_{chakra.Cercle} = \"{moi.ObtenirNombreDeChakrasParType(chakra.Cercle)}\"");
+        EndHostTurn(host, client);
+        var sien = NearChakra(host, 1);
+        client.Do("wait 1");
+        ClientMoves(client, "Yang1");
+        Assert.True(Net.Until(() => lui.ObtenirNombreDeChakrasParType(sien.Cercle) > 0, 10));
+        Sees(client, $"{B}Kun_Joueur/Element_{sien.Cercle}/Fond/Chakra = \"{lui.ObtenirNombreDeChakrasParType(sien.Cercle)}\"");
+        var texte = host.Find<TMP_Text>($"{B}Kuns_IA/Kun_IA_{ch}/Chakra_{sien.Cercle}");
+        Assert.True(Net.Until(() => texte.text == lui.ObtenirNombreDeChakrasParType(sien.Cercle).ToString(), 5));
+        client.Do($"click {B}Bouton_FinDeTour");
+        Assert.True(Net.Until(() => Initialise_Game_Multi.Instance.N_JoueurActif.Value == 0 && G.G_PointsparTour == 5, 10));
+        host.Wait(0.5f);
+
+        // Inversion : les socles s'échangent ; Capture : l'hôte reprend un chakra au client.
+        int[] avant = { moi.ObtenirNombreDeChakrasParType(chakra.Cercle), lui.ObtenirNombreDeChakrasParType(chakra.Cercle) };
+        Play(host, "Karma_Inversion");
+        host.Do(kun);
+        Assert.True(Net.Until(() => lui.ObtenirNombreDeChakrasParType(chakra.Cercle) == avant[0] && moi.ObtenirNombreDeChakrasParType(chakra.Cercle) == avant[1], 10));
+        Sees(client, $"{B}Kun_Joueur/Element_{chakra.Cercle}/Fond/Chakra = \"{avant[0]}\"");
+        Turns(host, client);
+        Play(host, "Karma_Capture");
+        host.Do(kun);
+        host.Do($"click {B}Kun_Choix_IA/Element_{chakra.Cercle}");
+        Assert.True(Net.Until(() => lui.ObtenirNombreDeChakrasParType(chakra.Cercle) == avant[0] - 1, 10));
+        Sees(client, $"{B}Kun_Joueur/Element_{chakra.Cercle}/Fond/Chakra = \"{avant[0] - 1}\"");
     }
 }

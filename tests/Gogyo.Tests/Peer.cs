@@ -23,8 +23,12 @@ public sealed class Peer : IDisposable
         process.BeginOutputReadLine();
     }
 
+    int since;
     public void Do(string command) { process.StandardInput.WriteLine(command); process.StandardInput.Flush(); }
-    public bool Logged(string text) { lock (Output) return Output.Any(l => l.Contains(text)); }
+    /// <summary>Ce qui suit ne regarde que la sortie écrite à partir de maintenant.</summary>
+    public void Mark() { lock (Output) since = Output.Count; }
+    public bool Logged(string text) { lock (Output) return Output.Skip(since).Any(l => l.Contains(text)); }
+    public int Count(string text) { lock (Output) return Output.Skip(since).Count(l => l.Contains(text)); }
 
     /// <summary>Attend (en temps réel) que le pair ait écrit ce texte, en faisant tourner le jeu local.</summary>
     public bool Until(string text, float seconds = 30) => Net.Until(() => Logged(text), seconds);
