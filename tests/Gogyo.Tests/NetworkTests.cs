@@ -405,5 +405,21 @@ public class NetworkGameTests : IClassFixture<ApiServer>
         host.Do($"click {B}Kun_Choix_IA/Element_{chakra.Cercle}");
         Assert.True(Net.Until(() => lui.ObtenirNombreDeChakrasParType(chakra.Cercle) == avant[0] - 1, 10));
         Sees(client, $"{B}Kun_Joueur/Element_{chakra.Cercle}/Fond/Chakra = \"{avant[0] - 1}\"");
+        Turns(host, client);
+
+        // Double Karma : deux cartes Karma de 4 points, défaussées, font avancer de 4 cases.
+        Give(host, "Karma_Sensei");
+        Main(0)[3] = GestionCartes.Instance.AjouterCarteParNom("Karma_Capture");
+        PartieLive_Multi.Instance.EffacerMainDuJoueur(0);
+        host.Wait(0.1f);
+        var depart = GestionPositions.Instance.GetPositions().First(p => p.Etat == hh + 2);
+        host.Do($"click {B}Coups_Speciaux/Bouton_DoubleKarma");
+        host.Do($"click {B}Panel_Main/Card_Karma_Sensei(Clone)");
+        Sees(client, $"{B}Panel_Double_Karma/DoubleKarma_Txt = \"+4\"");
+        host.Do($"click {B}Panel_Main/Card_Karma_Capture(Clone)");
+        Assert.True(Net.Until(() => marks.childCount > 0, 5));
+        host.Do("click Decor/Question_Marks/" + marks.GetChild(0).name);
+        Assert.True(Net.Until(() => depart.Etat != hh + 2 && moi.Main.Count == 3, 10));
+        Sees(client, $"{B}Panel_Defausse/Card_Karma_Capture(Clone)");
     }
 }
