@@ -106,6 +106,32 @@ public class NetworkGameTests : IClassFixture<ApiServer>
         return (host, client);
     }
 
+    [Fact]
+    public void AClientWhoLeavesTheLobbyIsCountedOut()
+    {
+        Net.Account("Lou");
+        using var client = new Peer();
+        Net.ToLobby(client, "Lou");
+        using var host = NetworkTests.Lobby("Max");
+        int port = Net.FreePort();
+        host.Do("toggle Canvas_Multi/uno/nbPlayersGroup/Toggle_3 on");
+        host.Do("click Canvas_Multi/uno/Bouton_Hote");
+        host.Do("type Canvas_Multi/uno/portInputField " + port);
+        host.Do("click Canvas_Multi/duo/Mode_0");
+        var status = host.Find<TMP_Text>("Canvas_Multi/statusText");
+        Assert.True(client.Until("scene 2 Gogyo_Multi_Menu"));
+        client.Do($"type Canvas_Multi/uno/ipInputField 127.0.0.1");
+        client.Do("type Canvas_Multi/uno/portInputField " + port);
+        client.Do("click Canvas_Multi/uno/Bouton_Client");
+        Assert.True(Net.Until(() => status.text.Contains("Total joueurs : 2/3")));
+        client.Do("click Canvas_Multi/Bouton_Retour");
+        Assert.True(Net.Until(() => status.text.Contains(" Client 1 déconnecté. Clients restants : 0")));
+        Assert.Equal(1, UnityEngine.Object.FindObjectOfType<Menu_Controller_Multi>().ConnectedPlayers.Value);
+        client.Do("wait 3");
+        client.Do("scene");
+        Assert.True(client.Until("scene 0 Gogyo_Menu"));
+    }
+
     // Une carte qui fait avancer ou reculer.
     static string Move(int joueur) => Main(joueur).First(k => k.Valeur != 0).Nom;
 
