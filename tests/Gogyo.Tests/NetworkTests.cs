@@ -343,11 +343,13 @@ public class NetworkGameTests : IClassFixture<ApiServer>
         Assert.True(client.Until(text, 10), text);
     }
 
-    // Le client joue une carte de déplacement qu'il a ; si pioche, l'hôte (qui distribue) met cette carte en haut de la pioche.
+    // Le client joue une carte de déplacement qu'il a (et vole si c'est une carte "Main") ; si pioche, l'hôte (qui distribue) met cette carte en haut de la pioche.
     static void ClientTurn(Peer client, string pioche = null)
     {
-        ClientMoves(client, Main(1).First(k => k.Valeur != 0 && !k.Nom.Contains("Main")).Nom);
+        var carte = Main(1).OrderBy(k => k.Nom.Contains("Main")).First(k => k.Valeur != 0).Nom;
+        ClientMoves(client, carte);
         Assert.True(Net.Until(() => Main(1).Count == 4, 10));
+        if (carte.Contains("Main")) { client.Do("wait 2"); client.Do($"click {B}Kuns_IA/Kun_IA_{G.G_Player[0]}"); }   // il vole une carte à l'hôte
         if (pioche != null) GestionCartes.Instance.deck.Insert(0, GestionCartes.Instance.AjouterCarteParNom(pioche));
         client.Do("wait 1");
         client.Do($"click {B}Bouton_FinDeTour");
