@@ -101,6 +101,7 @@ public class NetworkGameTests : IClassFixture<ApiServer>
         client.Do("click Canvas_Multi/uno/Bouton_Client");
         Assert.True(Net.Until(() => status.text.Contains("Total joueurs : 2/2\n Nombre requis atteint, lancement de la scène...")));
         Assert.True(client.Until("Main du joueur 1 créée avec 5 cartes"));
+        Assert.True(Net.Until(() => Main(0).Count == 5));
         string name = c;
         Assert.True(Net.Until(() => SceneManager.GetActiveScene().name == "Gogyo_Multi_Plateau" && Pseudo(host, 1) == name));
         return (host, client);
