@@ -192,9 +192,9 @@ public class NetworkGameTests : IClassFixture<ApiServer>
     static GestionPositions.Position NearChakra(Game host, int joueur)
     {
         var all = GestionPositions.Instance.GetPositions();
-        var chakra = all.First(p => p.Etat == 1 && p.CaseIndex >= 2 && all.Count(q => q.Cercle == p.Cercle && q.CaseIndex == p.CaseIndex - 1 && q.Etat == 0) == 1
-            && all.First(q => q.Cercle == p.Cercle && q.CaseIndex == p.CaseIndex - 2).Etat == 0 && !new[] { 4, 6, 9 }.Contains(p.CaseIndex - 2) && !new[] { 4, 6, 9 }.Contains(p.CaseIndex - 1));
         int etat = G.G_Player[joueur] + 2;
+        var chakra = all.First(p => p.Etat == 1 && p.CaseIndex >= 2 && all.Count(q => q.Cercle == p.Cercle && q.CaseIndex == p.CaseIndex - 1 && q.Etat == 0) == 1
+            && all.First(q => q.Cercle == p.Cercle && q.CaseIndex == p.CaseIndex - 2).Etat is var e && (e == 0 || e == etat) && !new[] { 4, 6, 9 }.Contains(p.CaseIndex - 2) && !new[] { 4, 6, 9 }.Contains(p.CaseIndex - 1));
         var ici = all.First(p => p.Etat == etat);
         PartieLive_Multi.Instance.ChangeEtatNetwork(ici.Cercle, ici.CaseIndex, 0);
         PartieLive_Multi.Instance.ChangeEtatNetwork(chakra.Cercle, chakra.CaseIndex - 2, etat);
