@@ -13,24 +13,7 @@ public static class MultiPlateau
         var karma = Make<PartieChakraKarma_Multi>("PartieChakraKarma_Multi");
         var secret = Make<PartieSecret>("PartieSecret");
         var init = Make<Initialise_Game_Multi>("Initialise_Game_Multi");
-        var b = Plateau.Board(live, karma, secret, init);
-
-        b.finDeTour.onClick.AddListener(() => live.FindeTourJoueur(0));
-        b.gauche.onClick.AddListener(() => live.MoveCamera(2.5f));
-        b.droite.onClick.AddListener(() => live.MoveCamera(-2.5f));
-        b.explain.onValueChanged.AddListener(_ => live.OnToggleDisplayExplainCard());
-        b.doubleKarma.onClick.AddListener(karma.Double_Karma);
-        b.doubleChakra.onClick.AddListener(karma.Double_Chakra);
-        b.nbCartes.onClick.AddListener(init.Display_NbCards);
-        b.secretAdv.onClick.AddListener(() => { karma.DisplayAdvSecret(); secret.DisplayBouton_SecretAdv(false); });
-        b.extremAdv.onClick.AddListener(() => { karma.DisplayAdvSecret(); secret.DisplayBouton_ExtremAdv(false); });
-        for (int i = 0; i < 5; i++)
-        {
-            int n = i;
-            b.kunsIA[i].onClick.AddListener(() => karma.Display_Choix_KunIA(n));
-            b.choixElements[i].onClick.AddListener(() => karma.Karma_Capture(n));
-            b.joueurElements[i].onClick.AddListener(() => karma.Karma_Echange(n));
-        }
+        Plateau.Wire(Plateau.Board(live, karma, secret, init), live, karma, secret, init);
 
         // Quitter avant la fin de la partie : la question, oui ou non.
         var transition = Object.FindObjectsOfType<Transition_Plateau>(true)[0];

@@ -24,15 +24,19 @@ public static class Plateau
         var secret = Make<PartieSecret>("PartieSecret");
         Make<PartieAdversaires>("PartieAdversaires");
         var init = Make<Initialise_Game>("Initialise_Game");
-        var b = Board(live, karma, secret, init);
+        Wire(Board(live, karma, secret, init), live, karma, secret, init);
+    }
 
+    /// <summary>Les boutons du plateau sur les scripts de la partie, solo ou réseau (mêmes noms de méthodes).</summary>
+    public static void Wire(Boutons b, dynamic live, dynamic karma, PartieSecret secret, dynamic init)
+    {
         b.finDeTour.onClick.AddListener(() => live.FindeTourJoueur(0));
         b.gauche.onClick.AddListener(() => live.MoveCamera(2.5f));
         b.droite.onClick.AddListener(() => live.MoveCamera(-2.5f));
         b.explain.onValueChanged.AddListener(_ => live.OnToggleDisplayExplainCard());
-        b.doubleKarma.onClick.AddListener(karma.Double_Karma);
-        b.doubleChakra.onClick.AddListener(karma.Double_Chakra);
-        b.nbCartes.onClick.AddListener(init.Display_NbCards);
+        b.doubleKarma.onClick.AddListener(() => karma.Double_Karma());
+        b.doubleChakra.onClick.AddListener(() => karma.Double_Chakra());
+        b.nbCartes.onClick.AddListener(() => init.Display_NbCards());
         b.secretAdv.onClick.AddListener(() => { karma.DisplayAdvSecret(); secret.DisplayBouton_SecretAdv(false); });
         b.extremAdv.onClick.AddListener(() => { karma.DisplayAdvSecret(); secret.DisplayBouton_ExtremAdv(false); });
         for (int i = 0; i < 5; i++)
