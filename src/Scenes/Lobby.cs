@@ -33,16 +33,7 @@ public static class Lobby
         Set(menu, "duo", duo);
         Set(menu, "wait", Go("wait", canvas, active: false));
         Set(menu, "clavier", clavier);
-        var group = Make<ToggleGroup>("nbPlayersGroup", uno.transform);
-        Set(menu, "nbPlayersGroup", group);
-        for (int n = 2; n <= 5; n++)
-        {
-            var toggle = Make<Toggle>("Toggle_" + n, group.transform);
-            Make<Image>("Background", toggle.transform);
-            toggle.group = group;
-            int nb = n;
-            toggle.onValueChanged.AddListener(on => { if (on) menu.ChangeRequiredPlayers(nb); });
-        }
+        Set(menu, "nbPlayersGroup", NbPlayers(uno.transform, menu.ChangeRequiredPlayers));
         var ip = Make<TMP_InputField>("ipInputField", uno.transform);
         var port = Make<TMP_InputField>("portInputField", uno.transform);
         Set(menu, "ipInputField", ip);

@@ -99,16 +99,7 @@ public static class Menu
         var menuSolo = solo.AddComponent<Menu_SOLO>();
         menuSolo.Transition = transition;
         Set(menuSolo, "images", Assets<Sprite>("perso", 6));
-        var group = Make<ToggleGroup>("nbPlayersGroup", solo.transform);
-        Set(menuSolo, "nbPlayersGroup", group);
-        for (int n = 2; n <= 5; n++)
-        {
-            var toggle = Make<Toggle>("Toggle_" + n, group.transform);
-            Make<Image>("Background", toggle.transform);
-            toggle.group = group;
-            int nb = n;
-            toggle.onValueChanged.AddListener(on => { if (on) menuSolo.ChangeNbPlayer(nb); });
-        }
+        Set(menuSolo, "nbPlayersGroup", NbPlayers(solo.transform, menuSolo.ChangeNbPlayer));
         var secret = Button("buttonSecret", solo.transform, menuSolo.StartSecret);
         var extreme = Button("buttonExtreme", solo.transform, menuSolo.StartExtrem);
         secret.enabled = extreme.enabled = false;
