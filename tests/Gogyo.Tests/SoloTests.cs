@@ -181,15 +181,8 @@ public class SoloVictoryTests : IClassFixture<ApiServer>
     {
         using var game = new Game();
         game.Wait(1f);
-        const string reg = "Canvas_Menu/Login/login_register/", con = "Canvas_Menu/Login/login/";
-        game.Do("click " + con + "Bouton_Register");
-        foreach (var (f, v) in new[] { ("Reg_Pseudo", "Sora"), ("Reg_Password", "secret"), ("Reg_Confirm", "secret"), ("Reg_Email", "sora@example.org") })
-            game.Do($"type {reg}{f} {v}");
-        game.Do("call Affiche_TextLogin.Appel_Register");
-        Assert.True(game.Until(() => game.Find(con.TrimEnd('/')).activeSelf, 10));
-        game.Do($"type {con}Con_Email sora@example.org");
-        game.Do($"type {con}Con_Password secret");
-        game.Do("call Affiche_TextLogin.Appel_Connected");
+        AccountTests.Register(game, "Sora", "sora@example.org", "secret");
+        AccountTests.Login(game, "sora@example.org", "secret");
         Assert.True(game.Until(() => Gm.BDD_id > 0, 10));
 
         Start(game: game, xp: null);
