@@ -134,7 +134,7 @@ namespace UnityEngine
             return found ?? throw new ArgumentException("pas d'objet " + path);
         }
 
-        /// <summary>Les textes, champs de saisie, bascules et curseurs actifs de la scène, avec leurs chemins.</summary>
+        /// <summary>Les textes, champs de saisie, bascules, curseurs et images du décor (position, couleur) actifs de la scène, avec leurs chemins.</summary>
         public static void Show()
         {
             foreach (var g in Engine.AllObjects().Where(g => g.activeInHierarchy))
@@ -145,6 +145,9 @@ namespace UnityEngine
                 if (toggle != null) Engine.Print("[bascule] " + Path(g) + " = " + (toggle.isOn ? "on" : "off") + (toggle.interactable ? "" : " (verrouillée)"));
                 var slider = g.GetComponent<Slider>();
                 if (slider != null) Engine.Print("[curseur] " + Path(g) + " = " + slider.value.ToString(CultureInfo.InvariantCulture));
+                var sprite = g.GetComponent<SpriteRenderer>();
+                if (sprite != null && sprite.enabled && g.GetComponentInParent<Canvas>() == null)
+                    Engine.Print("[image] " + Path(g) + " " + g.transform.position + (sprite.color.Equals(Color.white) ? "" : " " + sprite.color));
                 var text = g.GetComponent<TMP_Text>();
                 if (text != null && text.enabled && text.text != "" && (g.transform.parent == null || g.transform.parent.GetComponent<TMP_InputField>() == null))
                     Engine.Print(Path(g) + " = \"" + text.text.Replace("\n", "\\n") + "\"");
