@@ -188,17 +188,20 @@ public class NetworkGameTests : IClassFixture<ApiServer>
         Assert.True(client.Until("scene 0 Gogyo_Menu"));
     }
 
-    // Place le joueur à deux cases d'un chakra (par les appels réseau du jeu, sur les deux pairs) et lui donne un Yang1.
-    static GestionPositions.Position NearChakra(Game host, int joueur)
+    // Les cases Ki (sorties vers un autre cercle) de chaque cercle : le test n'y fait ni partir ni s'arrêter.
+    static readonly int[][] Ki = { new[] { 9 }, new[] { 4 }, new[] { 4, 9 }, new[] { 4, 6 }, new[] { 4, 9 } };
+    static int Avant(GestionPositions.Position p, int n) => (p.CaseIndex + 12 - n) % 12;
+
+    // Place le joueur à deux cases d'un chakra (par les appels réseau du jeu, sur les deux pairs), hors du cercle "sauf".
+    static GestionPositions.Position NearChakra(Game host, int joueur, int sauf = -1)
     {
         var all = GestionPositions.Instance.GetPositions();
         int etat = G.G_Player[joueur] + 2;
-        var chakra = all.First(p => p.Etat == 1 && p.CaseIndex >= 2 && all.Count(q => q.Cercle == p.Cercle && q.CaseIndex == p.CaseIndex - 1 && q.Etat == 0) == 1
-            && all.First(q => q.Cercle == p.Cercle && q.CaseIndex == p.CaseIndex - 2).Etat is var e && (e == 0 || e == etat) && !new[] { 4, 6, 9 }.Contains(p.CaseIndex - 2) && !new[] { 4, 6, 9 }.Contains(p.CaseIndex - 1));
-        var ici = all.First(p => p.Etat == etat);
-        PartieLive_Multi.Instance.ChangeEtatNetwork(ici.Cercle, ici.CaseIndex, 0);
-        PartieLive_Multi.Instance.ChangeEtatNetwork(chakra.Cercle, chakra.CaseIndex - 2, etat);
-        Assert.True(Net.Until(() => all.First(p => p.Etat == etat).CaseIndex == chakra.CaseIndex - 2, 5));
+        var chakra = all.First(p => p.Etat == 1 && p.Cercle != sauf && !Ki[p.Cercle].Contains(Avant(p, 1)) && !Ki[p.Cercle].Contains(Avant(p, 2))
+            && GestionPositions.Instance.ObtenirEtat(p.Cercle, Avant(p, 1)) == 0 && GestionPositions.Instance.ObtenirEtat(p.Cercle, Avant(p, 2)) is var e && (e == 0 || e == etat));
+        foreach (var ici in all.Where(p => p.Etat == etat).ToList()) PartieLive_Multi.Instance.ChangeEtatNetwork(ici.Cercle, ici.CaseIndex, 0);   // une case Ki et sa jumelle
+        PartieLive_Multi.Instance.ChangeEtatNetwork(chakra.Cercle, Avant(chakra, 2), etat);
+        Assert.True(Net.Until(() => all.Count(p => p.Etat == etat) == 1 && GestionPositions.Instance.ObtenirEtat(chakra.Cercle, Avant(chakra, 2)) == etat, 5));
         return chakra;
     }
 
@@ -217,7 +220,7 @@ public class NetworkGameTests : IClassFixture<ApiServer>
         host.Do($"click {B}Panel_Main/Card_{carte}(Clone)");
         Assert.True(Net.Until(() => marks.childCount > 0, 5));
         var qm = marks.Cast<Transform>().Select(t => t.GetComponent<QuestionMarkCliquee>())
-            .First(q => q.questionMarkData.Tmpcercle == cible.Cercle && q.questionMarkData.Tmpcaseindex == cible.CaseIndex - 1);
+            .First(q => q.questionMarkData.Tmpcercle == cible.Cercle && q.questionMarkData.Tmpcaseindex == Avant(cible, 1));
         host.Do("click Decor/Question_Marks/" + qm.name);
     }
 
@@ -246,7 +249,7 @@ public class NetworkGameTests : IClassFixture<ApiServer>
         client.Do("wait 2");
         client.Do("show");
         Assert.True(client.Until($"{B}Explain_Txt = \"Le joueur {gagnant} gagne la partie !\""));
-        Assert.True(client.Logged($"{B}Kuns_IA/Kun_IA_{G.G_Player[0]}/Chakra_{chakra.Cercle} = \"1\""));
+        Assert.True(client.Until($"{B}Kuns_IA/Kun_IA_{G.G_Player[0]}/Chakra_{chakra.Cercle} = \"1\""));
 
         client.Mark();
         host.Do($"click {B}Bouton_Menu");
@@ -321,14 +324,20 @@ public class NetworkGameTests : IClassFixture<ApiServer>
         host.Wait(0.3f);
     }
 
-    // Le client joue une carte puis clique le premier point d'interrogation que son écran montre.
+    // Le client joue une carte puis clique le dernier point d'interrogation que son écran montre.
     static void ClientMoves(Peer client, string carte)
     {
         client.Mark();
         client.Do($"click {B}Panel_Main/Card_{carte}(Clone)");
+        ClientClicksAMark(client);
+    }
+
+    static void ClientClicksAMark(Peer client)
+    {
         client.Do("wait 1");
         client.Do("show");
-        Assert.True(client.Until("Decor/Question_Marks/", 10));
+        client.Do("scene");                                   // la fin de ce que show a écrit
+        Assert.True(client.Until("scene 3 ", 10));
         string line;
         lock (client.Output) line = client.Output.Last(l => l.StartsWith("Decor/Question_Marks/"));
         client.Do("click " + string.Join("/", line.Split('/').Take(3)));
@@ -347,10 +356,18 @@ public class NetworkGameTests : IClassFixture<ApiServer>
     // Le client joue une carte de déplacement qu'il a (et vole si c'est une carte "Main") ; si pioche, l'hôte (qui distribue) met cette carte en haut de la pioche.
     static void ClientTurn(Peer client, string pioche = null)
     {
-        var carte = Main(1).OrderBy(k => k.Nom.Contains("Main")).First(k => k.Valeur != 0).Nom;
-        ClientMoves(client, carte);
-        Assert.True(Net.Until(() => Main(1).Count == 4, 10));
-        if (carte.Contains("Main")) { client.Do("wait 2"); client.Do($"click {B}Kuns_IA/Kun_IA_{G.G_Player[0]}"); }   // il vole une carte à l'hôte
+        var carte = Main(1).OrderBy(k => k.Nom.Contains("Main")).FirstOrDefault(k => k.Valeur != 0)?.Nom;
+        if (carte != null) ClientMoves(client, carte);
+        else
+        {   // Que des cartes Karma : deux ont les mêmes points (une seule Inversion à 5), il les joue en Double Karma.
+            var paire = Main(1).GroupBy(k => k.Points).First(g => g.Count() > 1).Take(2).ToList();
+            client.Mark();
+            client.Do($"click {B}Coups_Speciaux/Bouton_DoubleKarma");
+            foreach (var k in paire) client.Do($"click {B}Panel_Main/Card_{k.Nom}(Clone)");
+            ClientClicksAMark(client);
+        }
+        Assert.True(Net.Until(() => Main(1).Count == (carte != null ? 4 : 3), 10));
+        if (carte != null && carte.Contains("Main")) { client.Do("wait 2"); client.Do($"click {B}Kuns_IA/Kun_IA_{G.G_Player[0]}"); }   // il vole une carte à l'hôte
         if (pioche != null) GestionCartes.Instance.deck.Insert(0, GestionCartes.Instance.AjouterCarteParNom(pioche));
         client.Do("wait 1");
         client.Do($"click {B}Bouton_FinDeTour");
@@ -394,7 +411,7 @@ public class NetworkGameTests : IClassFixture<ApiServer>
         host.Do(kun);
         Assert.True(Net.Until(() => lui.Main.Count == 4 && moi.Main.Count == 5, 10));
         Sees(client, $"{B}Panel_Defausse/Card_Yang1_Main(Clone)");
-        Assert.Equal(4, client.Count($"{B}Panel_Main/"));
+        Assert.True(Net.Until(() => client.Count($"{B}Panel_Main/") == 4, 5));
         var ici = GestionPositions.Instance.GetPositions().First(p => p.Etat == hh + 2);
         var la = GestionPositions.Instance.GetPositions().First(p => p.Etat == ch + 2);
         Play(host, "Karma_Transfert");
@@ -450,5 +467,100 @@ public class NetworkGameTests : IClassFixture<ApiServer>
         host.Do("click Decor/Question_Marks/" + marks.GetChild(0).name);
         Assert.True(Net.Until(() => depart.Etat != hh + 2 && moi.Main.Count == 3, 10));
         Sees(client, $"{B}Panel_Defausse/Card_Karma_Capture(Clone)");
+    }
+
+    // Le client prend un chakra (hors du cercle "sauf") avec le Yang1 qu'il a pioché, pioche un autre Yang1 et finit son tour.
+    static int ClientCollects(Game host, Peer client, int sauf)
+    {
+        var lui = GestionCartes.Instance.joueurs[1];
+        int avant = lui.NombreTotalDeChakras();
+        var chakra = NearChakra(host, 1, sauf);
+        client.Do("wait 1");
+        ClientMoves(client, "Yang1");
+        Assert.True(Net.Until(() => lui.NombreTotalDeChakras() == avant + 1, 10));
+        GestionCartes.Instance.deck.Insert(0, GestionCartes.Instance.AjouterCarteParNom("Yang1"));
+        client.Do("wait 1.5");
+        client.Do($"click {B}Bouton_FinDeTour");
+        Assert.True(Net.Until(() => Initialise_Game_Multi.Instance.N_JoueurActif.Value == 0 && G.G_PointsparTour == 5, 15));
+        host.Wait(0.5f);
+        return chakra.Cercle;
+    }
+
+    [Fact]
+    public void MeditationExchangeSenseiAndDoubleChakraActOnBothPeers()
+    {
+        var (host, client) = Start(0, out _, out _);
+        using var g1 = host;
+        using var g2 = client;
+        var moi = GestionCartes.Instance.joueurs[0];
+        var lui = GestionCartes.Instance.joueurs[1];
+        int hh = G.G_Player[0], ch = G.G_Player[1];
+        var marks = host.Find("Decor/Question_Marks").transform;
+
+        // Méditation : l'hôte, sur une case Ki (posé là par les appels réseau du jeu, avec sa jumelle de l'autre cercle),
+        // va sur une autre case Ki libre ; le client voit son personnage y arriver. Puis l'hôte prend un chakra.
+        var depart = new[] { (1, 4, 2, 9), (2, 4, 3, 4), (3, 6, 4, 9), (4, 4, 0, 9) }.First(k =>
+            new[] { GestionPositions.Instance.ObtenirEtat(k.Item1, k.Item2), GestionPositions.Instance.ObtenirEtat(k.Item3, k.Item4) }.All(v => v == 0 || v == hh + 2));
+        foreach (var ici in GestionPositions.Instance.GetPositions().Where(p => p.Etat == hh + 2).ToList()) PartieLive_Multi.Instance.ChangeEtatNetwork(ici.Cercle, ici.CaseIndex, 0);
+        PartieLive_Multi.Instance.ChangeEtatNetwork(depart.Item1, depart.Item2, hh + 2);
+        PartieLive_Multi.Instance.ChangeEtatNetwork(depart.Item3, depart.Item4, hh + 2);
+        Assert.True(Net.Until(() => GestionPositions.Instance.ObtenirEtat(depart.Item3, depart.Item4) == hh + 2, 5));
+        Play(host, "Karma_Meditation");
+        Assert.True(Net.Until(() => marks.childCount > 0, 5));
+        var ki = marks.GetChild(0).GetComponent<QuestionMarkCliquee>().questionMarkData;
+        host.Do("click Decor/Question_Marks/" + marks.GetChild(0).name);
+        Assert.True(Net.Until(() => GestionPositions.Instance.ObtenirEtat(ki.Tmpcercle, ki.Tmpcaseindex) == hh + 2, 10));
+        Sees(client, $"[image] Decor/Players/Player_{hh}/Anim {GestionPositions.Instance.ObtenirCoordonnees(ki.Tmpcercle, ki.Tmpcaseindex)}");
+        Net.Until(() => false, 1.5f);
+        var chakra = NearChakra(host, 0);
+        int x = chakra.Cercle, dejaX = moi.ObtenirNombreDeChakrasParType(x);
+        Give(host, "Yang1");
+        PlayTo(host, "Yang1", chakra);
+        Assert.True(Net.Until(() => moi.ObtenirNombreDeChakrasParType(x) == dejaX + 1, 10));
+        Net.Until(() => false, 1.5f);
+        EndHostTurn(host, client);
+        ClientTurn(client, pioche: "Yang1");
+
+        // Le client prend deux chakras d'autres éléments.
+        EndHostTurn(host, client);
+        int a = ClientCollects(host, client, x);
+        EndHostTurn(host, client);
+        ClientCollects(host, client, x);
+
+        // Échange : l'hôte donne un chakra de l'élément x contre un de l'élément a du client, chez les deux.
+        int[] avant = { moi.ObtenirNombreDeChakrasParType(a), lui.ObtenirNombreDeChakrasParType(a), lui.ObtenirNombreDeChakrasParType(x) };
+        Play(host, "Karma_Echange");
+        host.Do($"click {B}Kuns_IA/Kun_IA_{ch}");
+        host.Do($"click {B}Kun_Choix_IA/Element_{a}");
+        host.Do($"click {B}Kun_Joueur/Element_{x}");
+        Assert.True(Net.Until(() => moi.ObtenirNombreDeChakrasParType(a) == avant[0] + 1 && moi.ObtenirNombreDeChakrasParType(x) == dejaX, 10));
+        Sees(client, $"{B}Kun_Joueur/Element_{x}/Fond/Chakra = \"{avant[2] + 1}\"");
+        Assert.True(client.Until($"{B}Kun_Joueur/Element_{a}/Fond/Chakra = \"{avant[1] - 1}\""));
+        host.Wait(1f);
+        Turns(host, client);
+
+        // Sensei : l'hôte le pose sur un élément vide du socle du client, chez les deux.
+        int e = Enumerable.Range(0, 5).First(t => lui.ObtenirNombreDeChakrasParType(t) == 0);
+        Play(host, "Karma_Sensei");
+        host.Do($"click {B}Kuns_IA/Kun_IA_{ch}");
+        host.Do($"click {B}Kun_Choix_IA/Element_{e}");
+        Assert.True(Net.Until(() => G.G_Sensei == ch * 5 + e, 5));
+        host.Wait(1f);
+        EndHostTurn(host, client);
+
+        // Double Chakra : le client rend ses deux chakras au plateau (3 points) et le sensei revient, chez les deux.
+        int surPlateau = GestionPositions.Instance.GetPositions().Count(p => p.Etat == 1);
+        var siens = Enumerable.Range(0, 5).SelectMany(t => Enumerable.Repeat(t, lui.ObtenirNombreDeChakrasParType(t))).ToList();
+        client.Do($"click {B}Coups_Speciaux/Bouton_DoubleChakra");
+        for (int n = 0; n < 2; n++)
+        {
+            client.Mark();
+            client.Do($"click {B}Kun_Joueur/Element_{siens[n]}");
+            ClientClicksAMark(client);
+            Assert.True(Net.Until(() => lui.NombreTotalDeChakras() == siens.Count - 1 - n, 10));
+            if (n == 0) Sees(client, $"{B}Explain_Txt = \"Restituer encore 1 chakra.\"");
+        }
+        Assert.True(Net.Until(() => G.G_Sensei == -5 && GestionPositions.Instance.GetPositions().Count(p => p.Etat == 1) == surPlateau + 2, 10));
+        Sees(client, $"{B}Planche_Point/Points_Txt = \"2\"");
     }
 }
