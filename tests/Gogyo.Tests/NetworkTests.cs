@@ -354,9 +354,9 @@ public class NetworkGameTests : IClassFixture<ApiServer>
     }
 
     // Le client joue une carte de déplacement qu'il a (et vole si c'est une carte "Main") ; si pioche, l'hôte (qui distribue) met cette carte en haut de la pioche.
-    static void ClientTurn(Peer client, string pioche = null)
+    static void ClientTurn(Peer client, string pioche = null, string carte = null)
     {
-        var carte = Main(1).OrderBy(k => k.Nom.Contains("Main")).FirstOrDefault(k => k.Valeur != 0)?.Nom;
+        carte ??= Main(1).OrderBy(k => k.Nom.Contains("Main")).FirstOrDefault(k => k.Valeur != 0)?.Nom;
         if (carte != null) ClientMoves(client, carte);
         else
         {   // Que des cartes Karma : deux ont les mêmes points (une seule Inversion à 5), il les joue en Double Karma.
@@ -369,7 +369,7 @@ public class NetworkGameTests : IClassFixture<ApiServer>
         Assert.True(Net.Until(() => Main(1).Count == (carte != null ? 4 : 3), 10));
         if (carte != null && carte.Contains("Main")) { client.Do("wait 2"); client.Do($"click {B}Kuns_IA/Kun_IA_{G.G_Player[0]}"); }   // il vole une carte à l'hôte
         if (pioche != null) GestionCartes.Instance.deck.Insert(0, GestionCartes.Instance.AjouterCarteParNom(pioche));
-        client.Do("wait 1");
+        client.Do("wait 1.5");
         client.Do($"click {B}Bouton_FinDeTour");
         Assert.True(Net.Until(() => Initialise_Game_Multi.Instance.N_JoueurActif.Value == 0 && Main(1).Count == 5, 10));
         Net.Until(() => false, 0.5f);
@@ -476,13 +476,8 @@ public class NetworkGameTests : IClassFixture<ApiServer>
         int avant = lui.NombreTotalDeChakras();
         var chakra = NearChakra(host, 1, sauf);
         client.Do("wait 1");
-        ClientMoves(client, "Yang1");
+        ClientTurn(client, pioche: "Yang1", carte: "Yang1");
         Assert.True(Net.Until(() => lui.NombreTotalDeChakras() == avant + 1, 10));
-        GestionCartes.Instance.deck.Insert(0, GestionCartes.Instance.AjouterCarteParNom("Yang1"));
-        client.Do("wait 1.5");
-        client.Do($"click {B}Bouton_FinDeTour");
-        Assert.True(Net.Until(() => Initialise_Game_Multi.Instance.N_JoueurActif.Value == 0 && G.G_PointsparTour == 5, 15));
-        host.Wait(0.5f);
         return chakra.Cercle;
     }
 

@@ -167,11 +167,7 @@ public class RuleTests
     {
         using (var game = MyGame())
         {
-            foreach (var e in new[] { 1, 2, 3, 4 }) Moi.RecupererChakra(e, 0);
-            Board(new() { [0] = 0 }, 2);
-            Hand(game, "Yang1", "Yang2", "Yin1", "Yang3", "Yang4");
-            Card(game, "Yang1");
-            ClickMark(game, 1);
+            TakeTheLastElement(game);
             Assert.True(Gm.G_Victory);
             Assert.Equal(0, Gm.G_Winner);
             Assert.Equal("Le joueur Bois gagne la partie !", Text(game, "Explain_Txt"));

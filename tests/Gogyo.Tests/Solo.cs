@@ -81,5 +81,15 @@ public static class Solo
         game.Wait(1.5f);
     }
 
+    // Le joueur a les éléments 1 à 4 ; un Yang1 l'arrête devant le chakra de l'élément 0 (case 2), qu'il prend.
+    public static void TakeTheLastElement(Game game)
+    {
+        foreach (var e in new[] { 1, 2, 3, 4 }) Moi.RecupererChakra(e, 0);
+        Board(new() { [0] = 0 }, 2);
+        Hand(game, "Yang1", "Yang2", "Yin1", "Yang3", "Yang4");
+        Card(game, "Yang1");
+        ClickMark(game, 1);
+    }
+
     public static string Text(Game game, string path) => game.Find<TMP_Text>(Ui + path).text;
 }

@@ -187,11 +187,7 @@ public class SoloVictoryTests : IClassFixture<ApiServer>
 
         Start(game: game, xp: null);
         MyTurn(game);
-        foreach (var e in new[] { 1, 2, 3, 4 }) Moi.RecupererChakra(e, 0);
-        Board(new() { [0] = 0 }, 2);
-        Hand(game, "Yang1", "Yang2", "Yin1", "Yang3", "Yang4");
-        Card(game, "Yang1");
-        ClickMark(game, 1);
+        TakeTheLastElement(game);
         Assert.True(Gm.G_Victory);
         Assert.True(game.Until(() => game.Logged("XP mis à jour avec succès !"), 10));
         Assert.Equal(2, Gm.G_XP);
