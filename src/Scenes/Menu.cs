@@ -76,6 +76,8 @@ public static class Menu
             Make<TMP_InputField>("Reg_Pseudo", register.transform), Make<TMP_InputField>("Reg_Password", register.transform),
             Make<TMP_InputField>("Reg_Confirm", register.transform), Make<TMP_InputField>("Reg_Email", register.transform),
         });
+        foreach (var field in new[] { "login/Con_Password", "login_register/Reg_Password", "login_register/Reg_Confirm" })
+            loginAll.transform.Find(field).GetComponent<TMP_InputField>().contentType = TMP_InputField.ContentType.Password;   // mots de passe cachés
         Set(textLogin, "Reset_inputField", Make<TMP_InputField>("Reset_Email", forget.transform));
         foreach (var (panel, texts) in new[] { (login, "plancheLogin pseudoPlaceholder passwordPlaceholder remember buttonRegister infoBulle"),
             (register, "plancheRegister pseudo2Placeholder password2Placeholder passwordconfirmPlaceholder emailPlaceholder infoBulleRegister"),
@@ -164,6 +166,7 @@ public static class Menu
         quit.AddComponent<Animator>();
         var scale = quit.AddComponent<Bouton_Scale>();
         Set(scale, "cible", quit.GetComponent<Image>());
+        Set(scale, "buttonToDisable", quit.GetComponent<Button>());
         quit.GetComponent<Button>().onClick.AddListener(scale.QuitGame);
         Make<CherryTree>("CherryTree", canvas).cherryTreeAni = Make<Animator>("cherryTreeAni", canvas);
         Make<CircleRotate>("CircleRotate", canvas);

@@ -129,6 +129,14 @@ public class AccountTests : IClassFixture<ApiServer>
     {
         using var game = Menu();
         Register(game, "Di", "di@example.org", "pw3");
+        game.Do($"type {Con}Con_Email nobody@example.org");
+        game.Do($"click {Con}Bouton_Forget");
+        game.Do("click Canvas_Menu/Login/forget/Bouton_Oui");
+        Assert.True(game.Until(() => api.Received("forgot_password.php -> error: Email inconnu"), 10));
+        game.Wait(0.5f);
+        Assert.NotEqual("Email envoyé !", Text(game, Con + "infoBulle"));
+        Assert.True(game.Find("Canvas_Menu/Login/forget").activeSelf);
+
         game.Do($"type {Con}Con_Email di@example.org");
         game.Do($"click {Con}Bouton_Forget");
         Assert.Equal("di@example.org", game.Find<TMP_InputField>("Canvas_Menu/Login/forget/Reset_Email").text);

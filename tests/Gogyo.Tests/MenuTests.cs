@@ -184,6 +184,7 @@ public class MenuTests
     public void GamepadCursorTakesOverAndSubmitClicksWhatLiesUnderIt()
     {
         using var game = Menu();
+        game.Find("Canvas_Menu").transform.position = new Vector3(Screen.width / 2, Screen.height / 2, 0);   // le canevas au centre de l'écran, comme Unity le place
         game.Do("click Canvas_Menu/Bouton_Tuto");
         Assert.True(game.Find("Canvas_Menu/Panel_Tuto").activeSelf);
         game.Find("Canvas_Menu/Panel_Tuto").SetActive(false);

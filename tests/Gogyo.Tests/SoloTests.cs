@@ -210,4 +210,15 @@ public class SoloVictoryTests : IClassFixture<ApiServer>
         Assert.Equal(new[] { "Yang1", "Yin1", "Yang3", "Yang4" }, Moi.Main.Select(c => c.Nom));
         Assert.Equal(2, game.Log.Count(l => l.StartsWith("Deck créé")));
     }
+
+    [Fact]
+    public void AVictoryWhoseXpCannotBeReadKeepsTheXp()
+    {
+        using var game = Start(xp: 260);   // sans compte : le serveur ne lit pas l'XP de l'id 0
+        MyTurn(game);
+        TakeTheLastElement(game);
+        Assert.True(game.Until(() => game.Logged("Erreur lecture XP"), 10));
+        game.Wait(0.5f);
+        Assert.Equal(260, Gm.G_XP);
+    }
 }

@@ -211,7 +211,7 @@ public class GameManager : MonoBehaviour
             WWWForm form = new WWWForm();
             form.AddField("id", id);
 
-            UnityWebRequest www = UnityWebRequest.Post("https://game-api.example/api/heartbeat.php", form);
+            using UnityWebRequest www = UnityWebRequest.Post("https://game-api.example/api/heartbeat.php", form);
             yield return www.SendWebRequest();
 
             if (www.result != UnityWebRequest.Result.Success)
@@ -230,7 +230,7 @@ public class GameManager : MonoBehaviour
         WWWForm form = new WWWForm();
         form.AddField("id", id);
 
-        UnityWebRequest www = UnityWebRequest.Post(url, form);
+        using UnityWebRequest www = UnityWebRequest.Post(url, form);
         yield return www.SendWebRequest();
 
         if (www.result == UnityWebRequest.Result.Success)
@@ -293,7 +293,7 @@ public class GameManager : MonoBehaviour
         form.AddField("pseudo", pseudo);
 
 
-        UnityWebRequest www = UnityWebRequest.Post("https://game-api.example/api/signup.php", form);
+        using UnityWebRequest www = UnityWebRequest.Post("https://game-api.example/api/signup.php", form);
 
         yield return www.SendWebRequest();
 
@@ -336,7 +336,7 @@ public class GameManager : MonoBehaviour
         form.AddField("password", password);
 
 
-        UnityWebRequest www = UnityWebRequest.Post("https://game-api.example/api/login.php", form);
+        using UnityWebRequest www = UnityWebRequest.Post("https://game-api.example/api/login.php", form);
 
         yield return www.SendWebRequest();
 
@@ -395,10 +395,10 @@ public class GameManager : MonoBehaviour
         WWWForm form = new WWWForm();
         form.AddField("email", email);
 
-        UnityWebRequest request = UnityWebRequest.Post("https://game-api.example/api/forgot_password.php", form);
+        using UnityWebRequest request = UnityWebRequest.Post("https://game-api.example/api/forgot_password.php", form);
         yield return request.SendWebRequest();
 
-        if (request.result == UnityWebRequest.Result.Success)
+        if (request.result == UnityWebRequest.Result.Success && JsonUtility.FromJson<ResetFieldResponse>(request.downloadHandler.text).status == "ok")
         {
             Debug.Log("Email de réinitialisation envoyé !");
             result = 1;
@@ -555,14 +555,12 @@ public class GameManager : MonoBehaviour
                 }
                 else
                 {
-                    Debug.Log("Erreur lecture XP : " + json);
-                    onXpReceived?.Invoke(0);
+                    Debug.Log("Erreur lecture XP : " + json);   // XP non lue : rien à enregistrer
                 }
             }
             else
             {
                 Debug.Log("Erreur requête XP : " + www.error);
-                onXpReceived?.Invoke(0);
             }
         }
     }
@@ -758,7 +756,7 @@ public class GameManager : MonoBehaviour
                 Debug.Log("La clé ou l'IV n'ont pas la bonne longueur !");
             }
 
-            ICryptoTransform encryptor = aesAlg.CreateEncryptor(aesAlg.Key, aesAlg.IV);
+            using ICryptoTransform encryptor = aesAlg.CreateEncryptor(aesAlg.Key, aesAlg.IV);
             byte[] plainBytes = Encoding.UTF8.GetBytes(plainText);
             byte[] encryptedBytes = encryptor.TransformFinalBlock(plainBytes, 0, plainBytes.Length);
 
@@ -779,7 +777,7 @@ public class GameManager : MonoBehaviour
                 Debug.Log("La clé ou l'IV n'ont pas la bonne longueur !");
             }
 
-            ICryptoTransform decryptor = aesAlg.CreateDecryptor(aesAlg.Key, aesAlg.IV);
+            using ICryptoTransform decryptor = aesAlg.CreateDecryptor(aesAlg.Key, aesAlg.IV);
             byte[] cipherBytes = System.Convert.FromBase64String(encryptedText);
             byte[] decryptedBytes = decryptor.TransformFinalBlock(cipherBytes, 0, cipherBytes.Length);
 

@@ -71,6 +71,7 @@ starts?\r\n  - yes            - no"
 
     private bool allSelected = true; // condition pour rendre possible la validation du formulaire (tous les champs sont remplis)
     private string[] result = new string[5];
+    private UnityEngine.Events.UnityAction<bool> validationListener; // le même listener à chaque ouverture
 
     public void DisplayText(int index)
     {
@@ -82,12 +83,14 @@ starts?\r\n  - yes            - no"
         afficheDisplay.text = textAffiches[index, GameManager.Instance.G_language];
         blocDisplay.text = textBlocs[index, GameManager.Instance.G_language];
         
+        validationListener ??= delegate { ValidationButtonState(); };
         foreach (ToggleGroup group in toggleGroups)
         {
             foreach (Toggle toggle in group.GetComponentsInChildren<Toggle>())
             {
-                // Ajouter un listener pour gérer l'état du bouton
-                toggle.onValueChanged.AddListener(delegate { ValidationButtonState(); });
+                // Ajouter un listener pour gérer l'état du bouton (une seule fois)
+                toggle.onValueChanged.RemoveListener(validationListener);
+                toggle.onValueChanged.AddListener(validationListener);
             }
         }
     }

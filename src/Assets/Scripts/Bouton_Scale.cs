@@ -13,6 +13,7 @@ public class Bouton_Scale : MonoBehaviour, IPointerEnterHandler, IPointerExitHan
 
     private Animator animator;
     private Color originalColor;
+    [SerializeField]
     private Button buttonToDisable;
 
     void Awake()

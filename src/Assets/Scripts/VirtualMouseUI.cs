@@ -180,16 +180,7 @@ public class VirtualMouseUI : MonoBehaviour
 
     void SyncCursorPositions()
     {
-        Vector2 localPoint;
-        if (RectTransformUtility.ScreenPointToLocalPointInRectangle(
-                canvasRectTransform,
-                currentPosition,
-                uiCamera,
-                out localPoint))
-        {
-            gamepadRectTransform.anchoredPosition = localPoint;
-        }
-
+        gamepadRectTransform.anchoredPosition = currentPosition;
         mouseRectTransform.anchoredPosition = currentPosition;
     }
 }

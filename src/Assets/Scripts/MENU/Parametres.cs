@@ -43,6 +43,9 @@ public class Parametres : MonoBehaviour
     /// </summary>
     public void OpenParam()
     {
+        sliderMusic.onValueChanged.RemoveListener(GestionMusicsSounds.Instance.UpdateVolumeMusic);     // retirés puis ajoutés : un seul appel par changement
+        sliderReflexion.onValueChanged.RemoveListener(GestionMusicsSounds.Instance.UpdateNiveauReflexion);
+        sliderSfx.onValueChanged.RemoveListener(GestionMusicsSounds.Instance.UpdateVolumeSound);
         sliderMusic.onValueChanged.AddListener(GestionMusicsSounds.Instance.UpdateVolumeMusic);
         sliderReflexion.onValueChanged.AddListener(GestionMusicsSounds.Instance.UpdateNiveauReflexion);
         sliderSfx.onValueChanged.AddListener(GestionMusicsSounds.Instance.UpdateVolumeSound);

@@ -167,7 +167,7 @@ public class Transition : MonoBehaviour
         }
 
         // Télécharger l'image spéciale
-        UnityWebRequest www = UnityWebRequest.Get("https://menu-content.example/special/special.png");
+        using UnityWebRequest www = UnityWebRequest.Get("https://menu-content.example/special/special.png");
         yield return www.SendWebRequest();
 
         if (www.result == UnityWebRequest.Result.Success)

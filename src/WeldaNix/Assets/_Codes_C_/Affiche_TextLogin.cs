@@ -121,7 +121,7 @@ public class Affiche_TextLogin : MonoBehaviour
 
     public void TogglePasswordVisibility(int num)
     {
-        isVisible = !isVisible; // Inverse l'état à chaque clic
+        isVisible = Reg_inputField[num].contentType == TMP_InputField.ContentType.Password; // Inverse l'état du champ cliqué
         if (isVisible)
         {
             Reg_inputField[num].contentType = TMP_InputField.ContentType.Standard; // Affiche le mot de passe
@@ -137,7 +137,7 @@ public class Affiche_TextLogin : MonoBehaviour
 
     public void ConTogglePasswordVisibility()
     {
-        isVisible = !isVisible; // Inverse l'état à chaque clic
+        isVisible = Con_inputField[1].contentType == TMP_InputField.ContentType.Password; // Inverse l'état du champ cliqué
         if (isVisible)
         {
             Con_inputField[1].contentType = TMP_InputField.ContentType.Standard; // Affiche le mot de passe
