@@ -122,6 +122,7 @@ namespace Unity.Netcode
         public ulong OwnerClientId => 0;
         public virtual void OnNetworkSpawn() { }
         public virtual void OnNetworkDespawn() { }
+        public virtual void OnDestroy() { }
 
         internal string networkKey;                 // "scène/Type#n", le même sur chaque pair
         internal List<NetworkVariableBase> variables = new List<NetworkVariableBase>();

@@ -231,20 +231,20 @@ public class Menu_Controller_Multi : NetworkBehaviour
 
             wait.SetActive(true);
             clavier.SetActive(false);
-            if (GameManager.Instance.G_language == 0) UpdateStatusClientRpc(" Tentative connexion Client : " + ipToConnect);
-            else UpdateStatusClientRpc(" Client login attempt : " + ipToConnect);
+            if (GameManager.Instance.G_language == 0) UpdateStatusBefore(" Tentative connexion Client : " + ipToConnect);
+            else UpdateStatusBefore(" Client login attempt : " + ipToConnect);
 
             Debug.Log($"Connexion au serveur {ipToConnect}:{port}");
 
             if (NetworkManager.Singleton.StartClient())
             {
-                if (GameManager.Instance.G_language == 0) UpdateStatusClientRpc(" Client connecté !");
-                else UpdateStatusClientRpc(" Connected Client !");
+                if (GameManager.Instance.G_language == 0) UpdateStatusBefore(" Client connecté !");
+                else UpdateStatusBefore(" Connected Client !");
             }
             else
             {
-                if (GameManager.Instance.G_language == 0) UpdateStatusClientRpc(" Échec de connexion Client !");
-                else UpdateStatusClientRpc(" Client connection failed !");
+                if (GameManager.Instance.G_language == 0) UpdateStatusBefore(" Échec de connexion Client !");
+                else UpdateStatusBefore(" Client connection failed !");
             }
         }
         else
@@ -276,7 +276,7 @@ public class Menu_Controller_Multi : NetworkBehaviour
 
         if (port == 0)
         {
-            UpdateStatusClientRpc("Port non valide...");
+            UpdateStatusBefore("Port non valide...");
             return;
         }
 
@@ -288,7 +288,13 @@ public class Menu_Controller_Multi : NetworkBehaviour
 
         wait.SetActive(true);
 
-        NetworkManager.Singleton.StartHost();
+        if (!NetworkManager.Singleton.StartHost())
+        {
+            wait.SetActive(false);
+            if (GameManager.Instance.G_language == 0) UpdateStatusBefore(" Échec du démarrage de l'Hôte !");
+            else UpdateStatusBefore(" Host start failed !");
+            return;
+        }
         if (GameManager.Instance.G_language == 0) UpdateStatusClientRpc(" Hôte démarré : " + hostIP);
         else UpdateStatusClientRpc(" Host started : " + hostIP);
 
@@ -324,7 +330,7 @@ public class Menu_Controller_Multi : NetworkBehaviour
     public void UpdateStatusBefore(string newMessage)
     {
         messages.Add(newMessage);
-        if (messages.Count >= maxLines)
+        if (messages.Count > maxLines)
         {
             messages.RemoveAt(0);
         }
@@ -340,6 +346,17 @@ public class Menu_Controller_Multi : NetworkBehaviour
             NetworkManager.Singleton.OnClientConnectedCallback += OnClientConnected;
             NetworkManager.Singleton.OnClientDisconnectCallback += OnClientDisconnected;
         }
+    }
+    // Le NetworkManager survit à ce menu : on retire nos abonnements à sa destruction
+    public override void OnDestroy()
+    {
+        if (NetworkManager.Singleton != null)
+        {
+            NetworkManager.Singleton.OnClientConnectedCallback -= CheckPlayerCount;
+            NetworkManager.Singleton.OnClientConnectedCallback -= OnClientConnected;
+            NetworkManager.Singleton.OnClientDisconnectCallback -= OnClientDisconnected;
+        }
+        base.OnDestroy();
     }
     // On compte les joueurs et on lance la partie le multi si on atteint le nombre de joueur nécessaire
     void OnClientConnected(ulong clientId)
@@ -362,7 +379,7 @@ public class Menu_Controller_Multi : NetworkBehaviour
         if (GameManager.Instance.G_language == 0) UpdateStatusClientRpc($" Joueur connecté ! Total joueurs : {ConnectedPlayers.Value}/{requiredPlayers}");
         else UpdateStatusClientRpc($" Player connected! Total players : {ConnectedPlayers.Value}/{requiredPlayers}");
 
-        if (ConnectedPlayers.Value >= requiredPlayers) // une fois le bon nombre de joueur atteint on lance la scene
+        if (ConnectedPlayers.Value == requiredPlayers) // une fois le bon nombre de joueur atteint on lance la scene
         {
             if (GameManager.Instance.G_language == 0) UpdateStatusClientRpc(" Nombre requis atteint, lancement de la scène...");
             else UpdateStatusClientRpc(" Required number reached, scene starts...");
