@@ -25,6 +25,7 @@ public class Initialise_Game_Multi : NetworkBehaviour
     [SerializeField] private TextMeshProUGUI[] nb_cards_txt;
     [SerializeField] private GameObject[] nb_cards;
     [SerializeField] private bool isActive_cards = false;
+    private Coroutine showNbCardsCoroutine;
 
     #region VFX
     [Header("VFX")]
@@ -366,6 +367,10 @@ public class Initialise_Game_Multi : NetworkBehaviour
             {
                 yield return new WaitUntil(TousOntConfirme);
             }
+            else
+            {
+                yield return new WaitUntil(() => !N_ActionEffectuee.Value); // Attente que le serveur ait remis le drapeau avant le tour suivant
+            }
             Debug.Log("[CYCLE] Tous les clients ont confirmé !");
             ResetConfirmations();
             if (IsServer)
@@ -543,9 +548,12 @@ public class Initialise_Game_Multi : NetworkBehaviour
         isActive_cards = !isActive_cards;
         if (isActive_cards)
         {
-            StopCoroutine(Show_NbCards());
+            if (showNbCardsCoroutine != null)
+            {
+                StopCoroutine(showNbCardsCoroutine);
+            }
             Vfx_nbcards.SetActive(isActive_cards);            
-            StartCoroutine(Show_NbCards());
+            showNbCardsCoroutine = StartCoroutine(Show_NbCards());
         }
         else
         {
