@@ -287,6 +287,10 @@ public class PartieChakraKarma_Multi : NetworkBehaviour
         GestionCartes.Joueur joueur = GestionCartes.Instance.joueurs[playerId];
         int id_carte_vol = joueur.Main.Count;
         int res = GestionCartes.Instance.VoldeCarte(playerCible, playerId, -1);
+        if (res < 0)
+        {
+            return; // Aucune carte volée (main vide ou pleine) : rien à transmettre
+        }
         string nomCarte = joueur.Main[id_carte_vol].Nom.ToString();
         Debug.Log("Nom de la carte RECU : " + nomCarte);
         VolCarteClientRpc(playerId, playerCible, res, id_carte_vol, nomCarte); // Informer tous les clients
@@ -501,7 +505,7 @@ public class PartieChakraKarma_Multi : NetworkBehaviour
             }
             else
             {
-                StartCoroutine(ActiveVfx(9, 5 + GameManager.Instance.G_ChoixPlayerTour));
+                StartCoroutine(ActiveVfx(9, 5 + playerId));
             }
 
             // Met à jour l'affichage du Sensei si besoin
@@ -866,7 +870,7 @@ public class PartieChakraKarma_Multi : NetworkBehaviour
         }
         else
         {
-            StartCoroutine(ActiveVfx(5, 5 + GameManager.Instance.G_ChoixPlayerTour));
+            StartCoroutine(ActiveVfx(5, 5 + playerId));
         }
         GestionCartes.Joueur joueur = GestionCartes.Instance.joueurs[playerCible];
         int nbelement = joueur.ObtenirNombreDeChakrasParType(Nelement);
@@ -1083,6 +1087,8 @@ public class PartieChakraKarma_Multi : NetworkBehaviour
         }
 
         DisplayMagic(true);
+        sensei.SetActive(false);
+        GameManager.Instance.G_Sensei = (karma_playerCible * 5) + Nelement;
 
         if (playerId != GameManager.Instance.G_ChoixPlayerTour)
         {

@@ -471,7 +471,7 @@ public class PartieLive_Multi : NetworkBehaviour
         {
             if (i != playerId)
             {
-                Cache_Pseudo(i);
+                Cache_Pseudo(GameManager.Instance.G_Player[i]);
             }
         }
         player[numjoueur].transform.position = new Vector3(0, 2.5f, -5);
@@ -745,7 +745,6 @@ public class PartieLive_Multi : NetworkBehaviour
 
         if (noMoreThreePoint && tmpplayerNb == GameManager.Instance.G_ChoixPlayerTour)
         {
-            cardDisplay.color = newColor;
             if (GameManager.Instance.G_language == 0)
             {
                 DisplayExplain("Toutes vos cartes sont trop fortes pour être jouées.");
@@ -754,6 +753,7 @@ public class PartieLive_Multi : NetworkBehaviour
             {
                 DisplayExplain("All your cards are too strong to play.");
             }
+            cardDisplay.color = newColor; // Après DisplayExplain, qui pose la couleur du joueur
         }
         else if (volcarte && tmpplayerNb == GameManager.Instance.G_ChoixPlayerTour)
         {
@@ -933,9 +933,9 @@ public class PartieLive_Multi : NetworkBehaviour
 
         if (choix == 0)
         {
-            foreach (Transform child in trash_main)
+            while (trash_main.childCount > 0)
             {
-                child.SetParent(panel_main, false);
+                trash_main.GetChild(0).SetParent(panel_main, false);
             }
         }
         foreach (Transform child in panel_main)
