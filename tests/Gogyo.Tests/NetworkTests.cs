@@ -58,6 +58,10 @@ public class NetworkTests : IClassFixture<ApiServer>
         Assert.True(game.Logged("Port invalide (doit être entre 1024 et 65535) : 998"));
         game.Do("click " + L + "uno/Bouton_Hote");
         Assert.Equal(" Choisir d'abord un nombre de joueurs.", Text(game, L + "statusText"));
+        game.Do("type " + L + "uno/portInputField " + Net.FreePort());           // personne n'y écoute : l'essai et l'échec s'affichent
+        game.Do("click " + L + "uno/Bouton_Client");
+        Assert.EndsWith(" Tentative connexion Client : 127.0.0.1\n Échec de connexion Client !", Text(game, L + "statusText"));
+        game.Do("type " + L + "uno/portInputField 998");
         game.Do("toggle " + L + "uno/nbPlayersGroup/Toggle_3 on");
         game.Do("click " + L + "uno/Bouton_Hote");
         Assert.True(game.Find(L + "duo").activeSelf);
@@ -174,8 +178,13 @@ public class NetworkGameTests : IClassFixture<ApiServer>
         ClientMoves(client, carteClient);
         Assert.True(Net.Until(() => host.Find($"{B}Panel_Defausse").transform.Cast<Transform>().Any(t => t.name == $"Card_{carteClient}(Clone)"), 15));
         Assert.True(Net.Until(() => GestionPositions.Instance.GetPositions().First(p => p.Etat == heros + 2) != avant, 10));
+        client.Mark();
         client.Do($"click {B}Bouton_FinDeTour");
+        Assert.True(Net.Until(() => Initialise_Game_Multi.Instance.N_ActionEffectuee.Value, 15));
+        Thread.Sleep(1000);                                   // l'hôte tarde à passer au joueur suivant : le client l'attend
         Assert.True(Net.Until(() => Initialise_Game_Multi.Instance.N_JoueurActif.Value == 0 && Main(1).Count == 5, 15));
+        Assert.True(client.Until("[SERVER] Début du tour du joueur 0"));
+        Assert.Equal(0, client.Count("[SERVER] Début du tour du joueur 1"));
 
         // Quitter avant la fin : la question, puis les deux reviennent au menu.
         client.Mark();
@@ -404,6 +413,14 @@ public class NetworkGameTests : IClassFixture<ApiServer>
         EndHostTurn(host, client);
         ClientTurn(client);
 
+        // Un vol chez une main vide : rien n'est pris, la main du voleur est rendue.
+        var saMain = lui.Main.ToList();
+        lui.Main.Clear();
+        PartieChakraKarma_Multi.Instance.VolCarteAdversaire();
+        host.Do(kun);
+        Assert.False(host.Find(B + "panel_main_off").activeSelf);
+        lui.Main.AddRange(saMain);
+
         // Une carte "Main" : déplacement puis vol d'une carte au client ; Transfert : les places s'échangent.
         Play(host, "Yang1_Main");
         host.Do("click Decor/Question_Marks/" + marks.GetChild(0).name);
@@ -464,19 +481,26 @@ public class NetworkGameTests : IClassFixture<ApiServer>
         Sees(client, $"{B}Panel_Double_Karma/DoubleKarma_Txt = \"+4\"");
         host.Do($"click {B}Panel_Main/Card_Karma_Capture(Clone)");
         Assert.True(Net.Until(() => marks.childCount > 0, 5));
+        host.Do($"click {B}Coups_Speciaux/Bouton_DoubleChakra");          // choisi à la place : les deux cartes reviennent dans la main
+        host.Wait(0.1f);
+        Assert.Equal(5, host.Find(B + "Panel_Main").transform.childCount);
+        host.Do($"click {B}Coups_Speciaux/Bouton_DoubleKarma");
+        host.Do($"click {B}Panel_Main/Card_Karma_Sensei(Clone)");
+        host.Do($"click {B}Panel_Main/Card_Karma_Capture(Clone)");
+        Assert.True(Net.Until(() => marks.childCount > 0, 5));
         host.Do("click Decor/Question_Marks/" + marks.GetChild(0).name);
         Assert.True(Net.Until(() => depart.Etat != hh + 2 && moi.Main.Count == 3, 10));
         Sees(client, $"{B}Panel_Defausse/Card_Karma_Capture(Clone)");
     }
 
     // Le client prend un chakra (hors du cercle "sauf") avec le Yang1 qu'il a pioché, pioche un autre Yang1 et finit son tour.
-    static int ClientCollects(Game host, Peer client, int sauf)
+    static int ClientCollects(Game host, Peer client, int sauf, string pioche = "Yang1")
     {
         var lui = GestionCartes.Instance.joueurs[1];
         int avant = lui.NombreTotalDeChakras();
         var chakra = NearChakra(host, 1, sauf);
         client.Do("wait 1");
-        ClientTurn(client, pioche: "Yang1", carte: "Yang1");
+        ClientTurn(client, pioche: pioche, carte: "Yang1");
         Assert.True(Net.Until(() => lui.NombreTotalDeChakras() == avant + 1, 10));
         return chakra.Cercle;
     }
@@ -520,7 +544,7 @@ public class NetworkGameTests : IClassFixture<ApiServer>
         EndHostTurn(host, client);
         int a = ClientCollects(host, client, x);
         EndHostTurn(host, client);
-        ClientCollects(host, client, x);
+        ClientCollects(host, client, x, "Karma_Sensei");
 
         // Échange : l'hôte donne un chakra de l'élément x contre un de l'élément a du client, chez les deux.
         int[] avant = { moi.ObtenirNombreDeChakrasParType(a), lui.ObtenirNombreDeChakrasParType(a), lui.ObtenirNombreDeChakrasParType(x) };
@@ -532,10 +556,18 @@ public class NetworkGameTests : IClassFixture<ApiServer>
         Sees(client, $"{B}Kun_Joueur/Element_{x}/Fond/Chakra = \"{avant[2] + 1}\"");
         Assert.True(client.Until($"{B}Kun_Joueur/Element_{a}/Fond/Chakra = \"{avant[1] - 1}\""));
         host.Wait(1f);
-        Turns(host, client);
+        EndHostTurn(host, client);
 
-        // Sensei : l'hôte le pose sur un élément vide du socle du client, chez les deux.
-        int e = Enumerable.Range(0, 5).First(t => lui.ObtenirNombreDeChakrasParType(t) == 0);
+        // Sensei : le client le pose sur un élément vide de son socle, puis l'hôte sur un autre ; chez les deux.
+        int m = Enumerable.Range(0, 5).First(t => lui.ObtenirNombreDeChakrasParType(t) == 0);
+        client.Do($"click {B}Panel_Main/Card_Karma_Sensei(Clone)");
+        client.Do($"click {B}Kun_Joueur/Element_{m}");
+        Assert.True(Net.Until(() => G.G_Sensei == ch * 5 + m && !host.Find("Decor/Sensei").activeSelf, 10));
+        client.Do("wait 1");
+        client.Do($"click {B}Bouton_FinDeTour");
+        Assert.True(Net.Until(() => Initialise_Game_Multi.Instance.N_JoueurActif.Value == 0 && G.G_PointsparTour == 5, 10));
+        host.Wait(0.3f);
+        int e = Enumerable.Range(0, 5).First(t => lui.ObtenirNombreDeChakrasParType(t) == 0 && t != m);
         Play(host, "Karma_Sensei");
         host.Do($"click {B}Kuns_IA/Kun_IA_{ch}");
         host.Do($"click {B}Kun_Choix_IA/Element_{e}");
