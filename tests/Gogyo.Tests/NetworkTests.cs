@@ -493,7 +493,7 @@ public class NetworkGameTests : IClassFixture<ApiServer>
         Sees(client, $"{B}Panel_Defausse/Card_Karma_Capture(Clone)");
     }
 
-    // Le client prend un chakra (hors du cercle "sauf") avec le Yang1 qu'il a pioché, pioche un autre Yang1 et finit son tour.
+    // Le client prend un chakra (hors du cercle "sauf") avec le Yang1 qu'il a pioché, pioche la carte "pioche" (un autre Yang1 par défaut) et finit son tour.
     static int ClientCollects(Game host, Peer client, int sauf, string pioche = "Yang1")
     {
         var lui = GestionCartes.Instance.joueurs[1];
