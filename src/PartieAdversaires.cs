@@ -88,9 +88,9 @@ public class PartieAdversaires : MonoBehaviour
                                 for (int i = 0; i < 5; i++)
                                 {
                                         int TestchakraCount = joueur.ObtenirNombreDeChakrasParType(i);
-                                        if (TestchakraCount == 0 && TestchakraCount != winMe) // WinMe = 0
+                                        if (TestchakraCount == 0 && i != winMe) // WinMe = 0
                                         {
-                                                winMe = TestchakraCount;
+                                                winMe = i;
                                         }
                                 }
                         }
@@ -99,9 +99,9 @@ public class PartieAdversaires : MonoBehaviour
                                 for (int i = 0; i < 5; i++)
                                 {
                                         int TestchakraCount = joueur.ObtenirNombreDeChakrasParType(i);
-                                        if (TestchakraCount < objectifElement[i] && TestchakraCount != winMe) // WinMe = 0
+                                        if (TestchakraCount < objectifElement[i] && i != winMe) // WinMe = 0
                                         {
-                                                winMe = TestchakraCount;
+                                                winMe = i;
                                         }
                                 }
                         }
@@ -1638,9 +1638,9 @@ public class PartieAdversaires : MonoBehaviour
                         winAdvI = winMe;
                 }
                 // ANALYSE 2 : Base courante : si winMe = winChakra je regarde si Karma possible et favorable je change winAdvI (différent de winChakra)
-                else if (posAdv / 5 != SaveTestLeSensei)
+                else if (posAdv / 12 != SaveTestLeSensei)
                 {
-                        winAdvI = posAdv / 5;
+                        winAdvI = posAdv / 12;
                 }                
                 if (GameManager.Instance.G_Extrem == true)
                 {
@@ -2635,8 +2635,8 @@ public class PartieAdversaires : MonoBehaviour
                                         return 4;
                                 }
                         }
-                        int ca3 = GestionPositions.Instance.ObtenirEtat(1,21);
-                        int ca4 = GestionPositions.Instance.ObtenirEtat(1,22);
+                        int ca3 = GestionPositions.Instance.ObtenirEtat(1,9);
+                        int ca4 = GestionPositions.Instance.ObtenirEtat(1,10);
                         if (ca3 == 0 && ca3 != posAdv && quixuz != 1)
                         {
                                 int Testfire =  GestionCartes.Instance.joueurs[GameManager.Instance.G_JoueurActif].ObtenirNombreDeChakrasParType(1);

@@ -163,6 +163,46 @@ public class RuleTests
     }
 
     [Fact]
+    public void DoubleKarmaGivesBothCardsBackWhenAnotherCardIsChosen()
+    {
+        using var game = MyGame();
+        Hand(game, "Karma_Transfert", "Karma_Transfert", "Yang5", "Yang1", "Yin1");
+        Gm.G_PointsparTour = 4;
+        game.Do($"click {Ui}Coups_Speciaux/Bouton_DoubleKarma");
+        Card(game, "Karma_Transfert");
+        Card(game, "Karma_Transfert");
+        Card(game, "Yang5");
+        game.Wait(0.05f);
+        Assert.Equal(5, game.Find(Ui + "Panel_Main").transform.childCount);
+    }
+
+    // L'ordinateur joue : il vise l'élément qui lui manque, restitue sur le cercle de sa case, médite vers le sensei du feu.
+    [Fact]
+    public void ComputerAimsRestitutesAndMeditatesByCircle()
+    {
+        using var game = MyGame();
+        int adv = Gm.G_Player[1];
+        var ia = PartieAdversaires.Instance;
+        Gm.G_JoueurActif = 1;
+        foreach (var e in new[] { 0, 1, 2, 3 }) Adv(adv).RecupererChakra(e, 0);
+        Board(new() { [0] = 0, [adv] = adv * 12 });
+        Assert.Equal(53, ia.TrouverPositionDuBonCercle(new() { new("Yang1", 5, 53) }, 1, 0).aResult);
+
+        Moi.RecupererChakra(2, 0);
+        ia.mainadv = new() { new("Yang1", 25) };
+        ia.mainkarma = new() { new("Karma_Restitution") };
+        Assert.Equal(1, ia.TestCarteKarma(26, -1, -1));
+        Assert.Equal(0, Moi.ObtenirNombreDeChakrasParType(2));
+        Assert.Equal(1, Pos.ObtenirEtat(2, 2));
+
+        Adv(adv).RecupererChakra(4, 0);
+        Board(new() { [0] = 4, [adv] = 16 }, 22);
+        Gm.G_Sensei = 0;             // le sensei est sur le bois du joueur : ses deux cases s'ouvrent
+        ia.mainkarma = new() { new("Karma_Meditation") };
+        Assert.Equal(21, ia.TestCarteKarma(16, -1, -1));
+    }
+
+    [Fact]
     public void VictoryNeedsFiveElementsTheSecretGoalOrAnExtremeTotalUnderTen()
     {
         using (var game = MyGame())

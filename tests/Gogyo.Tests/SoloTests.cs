@@ -137,6 +137,26 @@ public class SoloTests
     }
 
     [Fact]
+    public void SecretObjectivesAndChakrasStayWithinThePool()
+    {
+        using var game = Start(nb: 5, mode: "buttonSecret");
+        MyTurn(game);
+        var sons = GestionMusicsSounds.Instance;
+        for (int n = 0; n < 500; n++)
+        {
+            sons.AssigneObjectifSecret();
+            for (int e = 0; e < 5; e++)
+            {
+                int total = Enumerable.Range(0, 5).Sum(j => sons.GetObjectifSecret(j)[e]);
+                Assert.Equal(total, sons.chakraDispo[e]);
+                Assert.InRange(total, 0, 6);
+            }
+        }
+        // La réserve du bois a deux chakras d'indice 3 : le troisième demandé en est un autre.
+        Assert.All(GestionCartes.Instance.joueurs.Take(3), j => Assert.Equal(0, j.RecupererChakra(0, 3).Type));
+    }
+
+    [Fact]
     public void BoardHelpersRotateShowCountsExplainAndAnimate()
     {
         UnityEngine.Random.InitState(3);

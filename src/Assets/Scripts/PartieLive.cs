@@ -803,9 +803,9 @@ public class PartieLive : MonoBehaviour
         string tmp_namecarte = "Card_" + name + "(Clone)";
         if(choix == 0)
         {
-            foreach (Transform child0 in trash_main)
+            while (trash_main.childCount > 0)
             {
-                child0.SetParent(panel_main, false);
+                trash_main.GetChild(0).SetParent(panel_main, false);
             }
         }
         foreach (Transform child in panel_main)

@@ -114,7 +114,7 @@ public class GestionCartes : MonoBehaviour
                 return null;
             }
             var randomIndex = Random.Range(0, chakrasDisponibles[typeChakra].Count);
-            if (indexExtrem > 0)
+            if (indexExtrem > 0 && chakrasDisponibles[typeChakra].Exists(chakra => chakra.Indice == indexExtrem))
             {
                 randomIndex = chakrasDisponibles[typeChakra].FindIndex(chakra => chakra.Indice == indexExtrem);
             }

@@ -268,9 +268,10 @@ public class GestionMusicsSounds : MonoBehaviour
         {
             for (int i = 0; i < 5; i++)
             {
-                if (objective[i] == 0 && Instance.chakraDispo[i] > 0 && i != playerElement)
+                if (objective[i] == 0 && Instance.chakraDispo[i] <= nbJoueurs && i != playerElement)
                 {
                     objective[i] = 1;
+                    Instance.chakraDispo[i]++;
                     remainingPoints--;
                     if (remainingPoints == 0) break;
                 }
@@ -326,7 +327,7 @@ public class GestionMusicsSounds : MonoBehaviour
             {
                 if (objective.Value > 0)
                 {
-                    Instance.chakraDispo[objective.Key]--;
+                    Instance.chakraDispo[objective.Key] -= objective.Value;
                 }
             }
         }
@@ -337,7 +338,7 @@ public class GestionMusicsSounds : MonoBehaviour
         {
             if (objective.Value > 0)
             {
-                Instance.chakraDispo[objective.Key]++;
+                Instance.chakraDispo[objective.Key] += objective.Value;
             }
         }
 
