@@ -1041,7 +1041,7 @@ public class PartieAdversaires : MonoBehaviour
 
         private IEnumerator ChoixDoubleKarmaAdversaire(int point, string name1, string name2, int resultat)
         {       
-                float BuildAdvtime = Mathf.RoundToInt( GameManager.Instance.G_Reflexion * 20)/10 + 1.2f;
+                float BuildAdvtime = Mathf.RoundToInt( GameManager.Instance.G_Reflexion * 20)/10f + 1.2f;
                 GameManager.Instance.G_DoubleKarma = 1;
                 PartieChakraKarma.Instance.Prepa_Double_Karma(true);
                 GameManager.Instance.G_DoubleKarma = point;
@@ -1069,7 +1069,7 @@ public class PartieAdversaires : MonoBehaviour
 
         private IEnumerator ChoixCarteAdversaire(int resultat)
         {
-                float BuildAdvtime = Mathf.RoundToInt( GameManager.Instance.G_Reflexion * 20)/10 + 1.2f;
+                float BuildAdvtime = Mathf.RoundToInt( GameManager.Instance.G_Reflexion * 20)/10f + 1.2f;
                 bool findeTour = true;
                 if (resultat > -1)
                 {
@@ -2199,9 +2199,6 @@ public class PartieAdversaires : MonoBehaviour
                                 Centre = 1;
                                 break;
                                 }
-                                winCibler = CaseDoubleMachine[0][0] * 5 + CaseDoubleMachine[0][1]; // si rien situation de double playmaker
-                                if (winCibler == -1)
-                                {
                                 for (int t = 0; t < CaseDoubleMachine.Count; t++)
                                 {
                                 if (CaseDoubleMachine[t][1] == Centre)
@@ -2209,6 +2206,9 @@ public class PartieAdversaires : MonoBehaviour
                                         winCibler = CaseDoubleMachine[t][0] * 5 + Centre; // marche arrière
                                 }
                                 }
+                                if (winCibler == -1)
+                                {
+                                winCibler = CaseDoubleMachine[0][0] * 5 + CaseDoubleMachine[0][1]; // si rien situation de double playmaker
                                 }
                 }
         }
@@ -2749,7 +2749,7 @@ public class PartieAdversaires : MonoBehaviour
                                         {
                                                 winChakra = PEspace[i];
                                         }
-                                        else if (GameManager.Instance.G_Secret == true && (objectifElement[1] > chianteseul || objectifElement[2] > chianteseul2))
+                                        else if (GameManager.Instance.G_Secret == true && (objectifElement[0] > chianteseul || objectifElement[4] > chianteseul2))
                                         {
                                                 winChakra = PEspace[i];
                                         }
@@ -2762,11 +2762,11 @@ public class PartieAdversaires : MonoBehaviour
                 {
                         // Le transfert des Chakras cad que je ne l'ai pas dans ma liste
                 int nbchakraD =  joueur.ObtenirNombreDeChakrasParType(DepartPos / 12);
-                if (nbchakraD > 0 && winChakra == -1)
+                if (winChakra == -1)
                 {
                 foreach (GestionPositions.Position pos in positions)
                 {
-                        if (pos.Etat == 1 && pos.Cercle == (PEspace[i] / 12))
+                        if (nbchakraD > 0 && pos.Etat == 1 && pos.Cercle == (PEspace[i] / 12))
                         {
                         winChakra = PEspace[i];
                         break;

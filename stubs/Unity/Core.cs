@@ -204,6 +204,7 @@ namespace UnityEngine
             var l = parentValue.children; l.Remove(this); l.Insert(Math.Clamp(i, 0, l.Count), this);
         }
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
+        public void DetachChildren() { while (children.Count > 0) children[0].SetParent(null); }
         public void SetAsFirstSibling() => SetSiblingIndex(0);
         public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.parentValue) if (t == p) return true; return false; }
 

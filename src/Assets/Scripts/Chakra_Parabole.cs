@@ -47,7 +47,7 @@ public class Chakra_Parabole : MonoBehaviour
                 transform.position = currentPos;
             }
 
-            StartCoroutine(SelfDestructAfterDelay(1f));
+            StartCoroutine(SelfDestructAfterDelay(shakeDuration + duration));
         }
     }
 

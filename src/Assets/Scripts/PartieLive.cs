@@ -465,7 +465,7 @@ public class PartieLive : MonoBehaviour
                 int chakra10 = PartieAdversaires.Instance.TestobjectifElement(GameManager.Instance.positionOnChakra[0] / 12);
                 int chakra20 = PartieAdversaires.Instance.TestobjectifElement(GameManager.Instance.positionOnChakra[1] / 12);
                 
-                if(chakra2 < chakra20)
+                if(chakra2 < chakra20 && chakra1 >= chakra10)
                 {
                     GameManager.Instance.positionOnChakra[0] = GameManager.Instance.positionOnChakra[1];
                 }else if (chakra1 < chakra10 && chakra2 < chakra20 && new System.Random().Next(0,2) == 1)
@@ -532,6 +532,7 @@ public class PartieLive : MonoBehaviour
         {
             Destroy(main.gameObject);
         }
+        panel_main.DetachChildren(); // les cartes détruites ne comptent plus dans la main
         
         StartCoroutine(RepositionnerMainAvecDelai()); // <--- on ajoute un délai
         AfficherMainDuJoueur(0, false);
@@ -656,7 +657,6 @@ public class PartieLive : MonoBehaviour
 
         if (testkarma && indicejoueur == GameManager.Instance.G_ChoixPlayerTour)
         {
-            cardDisplay.color = newColor;
             if(GameManager.Instance.G_language == 0)
             {
                 DisplayExplain("Toutes vos cartes sont trop fortes pour être jouées.");
@@ -664,6 +664,7 @@ public class PartieLive : MonoBehaviour
             {
                 DisplayExplain("All your cards are too strong to play.");
             }
+            cardDisplay.color = newColor;
         }else if (testChakra && indicejoueur == GameManager.Instance.G_ChoixPlayerTour)
         {
             if(GameManager.Instance.G_language == 0)
