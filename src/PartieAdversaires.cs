@@ -1868,12 +1868,12 @@ public class PartieAdversaires : MonoBehaviour
                                 // On retient si mon Kun est en danger et bloquer la case 4
                                 GestionCartes.Joueur joueur = GestionCartes.Instance.joueurs[GameManager.Instance.G_JoueurActif];
                                 int nbcaseplus1 = joueur.ObtenirNombreDeChakrasParType(0);
-                                if (posAdv / 5 == 0 && nbcaseplus1 > 0 && joueur.ObtenirNombreDeChakrasParType(1) == 0)
+                                if (posAdv / 12 == 0 && nbcaseplus1 > 0 && joueur.ObtenirNombreDeChakrasParType(1) == 0)
                                 {
                                         Suisjelaseul = true;
                                 }
                                 nbcaseplus1 = joueur.ObtenirNombreDeChakrasParType(1);
-                                if (posAdv / 5 == 1 && nbcaseplus1 > 0 && joueur.ObtenirNombreDeChakrasParType(0) == 0)
+                                if (posAdv / 12 == 1 && nbcaseplus1 > 0 && joueur.ObtenirNombreDeChakrasParType(0) == 0)
                                 {
                                 Suisjelaseul = true;
                                 }  
