@@ -88,9 +88,9 @@ public class PartieAdversaires : MonoBehaviour
                                 for (int i = 0; i < 5; i++)
                                 {
                                         int TestchakraCount = joueur.ObtenirNombreDeChakrasParType(i);
-                                        if (TestchakraCount == 0 && TestchakraCount != winMe) // WinMe = 0
+                                        if (TestchakraCount == 0 && i != winMe) // WinMe = 0
                                         {
-                                                winMe = TestchakraCount;
+                                                winMe = i;
                                         }
                                 }
                         }
@@ -99,9 +99,9 @@ public class PartieAdversaires : MonoBehaviour
                                 for (int i = 0; i < 5; i++)
                                 {
                                         int TestchakraCount = joueur.ObtenirNombreDeChakrasParType(i);
-                                        if (TestchakraCount < objectifElement[i] && TestchakraCount != winMe) // WinMe = 0
+                                        if (TestchakraCount < objectifElement[i] && i != winMe) // WinMe = 0
                                         {
-                                                winMe = TestchakraCount;
+                                                winMe = i;
                                         }
                                 }
                         }
@@ -1041,7 +1041,7 @@ public class PartieAdversaires : MonoBehaviour
 
         private IEnumerator ChoixDoubleKarmaAdversaire(int point, string name1, string name2, int resultat)
         {       
-                float BuildAdvtime = Mathf.RoundToInt( GameManager.Instance.G_Reflexion * 20)/10 + 1.2f;
+                float BuildAdvtime = Mathf.RoundToInt( GameManager.Instance.G_Reflexion * 20)/10f + 1.2f;
                 GameManager.Instance.G_DoubleKarma = 1;
                 PartieChakraKarma.Instance.Prepa_Double_Karma(true);
                 GameManager.Instance.G_DoubleKarma = point;
@@ -1069,7 +1069,7 @@ public class PartieAdversaires : MonoBehaviour
 
         private IEnumerator ChoixCarteAdversaire(int resultat)
         {
-                float BuildAdvtime = Mathf.RoundToInt( GameManager.Instance.G_Reflexion * 20)/10 + 1.2f;
+                float BuildAdvtime = Mathf.RoundToInt( GameManager.Instance.G_Reflexion * 20)/10f + 1.2f;
                 bool findeTour = true;
                 if (resultat > -1)
                 {
@@ -1638,9 +1638,9 @@ public class PartieAdversaires : MonoBehaviour
                         winAdvI = winMe;
                 }
                 // ANALYSE 2 : Base courante : si winMe = winChakra je regarde si Karma possible et favorable je change winAdvI (différent de winChakra)
-                else if (posAdv / 5 != SaveTestLeSensei)
+                else if (posAdv / 12 != SaveTestLeSensei)
                 {
-                        winAdvI = posAdv / 5;
+                        winAdvI = posAdv / 12;
                 }                
                 if (GameManager.Instance.G_Extrem == true)
                 {
@@ -1868,12 +1868,12 @@ public class PartieAdversaires : MonoBehaviour
                                 // On retient si mon Kun est en danger et bloquer la case 4
                                 GestionCartes.Joueur joueur = GestionCartes.Instance.joueurs[GameManager.Instance.G_JoueurActif];
                                 int nbcaseplus1 = joueur.ObtenirNombreDeChakrasParType(0);
-                                if (posAdv / 5 == 0 && nbcaseplus1 > 0 && joueur.ObtenirNombreDeChakrasParType(1) == 0)
+                                if (posAdv / 12 == 0 && nbcaseplus1 > 0 && joueur.ObtenirNombreDeChakrasParType(1) == 0)
                                 {
                                         Suisjelaseul = true;
                                 }
                                 nbcaseplus1 = joueur.ObtenirNombreDeChakrasParType(1);
-                                if (posAdv / 5 == 1 && nbcaseplus1 > 0 && joueur.ObtenirNombreDeChakrasParType(0) == 0)
+                                if (posAdv / 12 == 1 && nbcaseplus1 > 0 && joueur.ObtenirNombreDeChakrasParType(0) == 0)
                                 {
                                 Suisjelaseul = true;
                                 }  
@@ -2199,9 +2199,6 @@ public class PartieAdversaires : MonoBehaviour
                                 Centre = 1;
                                 break;
                                 }
-                                winCibler = CaseDoubleMachine[0][0] * 5 + CaseDoubleMachine[0][1]; // si rien situation de double playmaker
-                                if (winCibler == -1)
-                                {
                                 for (int t = 0; t < CaseDoubleMachine.Count; t++)
                                 {
                                 if (CaseDoubleMachine[t][1] == Centre)
@@ -2209,6 +2206,9 @@ public class PartieAdversaires : MonoBehaviour
                                         winCibler = CaseDoubleMachine[t][0] * 5 + Centre; // marche arrière
                                 }
                                 }
+                                if (winCibler == -1)
+                                {
+                                winCibler = CaseDoubleMachine[0][0] * 5 + CaseDoubleMachine[0][1]; // si rien situation de double playmaker
                                 }
                 }
         }
@@ -2635,8 +2635,8 @@ public class PartieAdversaires : MonoBehaviour
                                         return 4;
                                 }
                         }
-                        int ca3 = GestionPositions.Instance.ObtenirEtat(1,21);
-                        int ca4 = GestionPositions.Instance.ObtenirEtat(1,22);
+                        int ca3 = GestionPositions.Instance.ObtenirEtat(1,9);
+                        int ca4 = GestionPositions.Instance.ObtenirEtat(1,10);
                         if (ca3 == 0 && ca3 != posAdv && quixuz != 1)
                         {
                                 int Testfire =  GestionCartes.Instance.joueurs[GameManager.Instance.G_JoueurActif].ObtenirNombreDeChakrasParType(1);
@@ -2749,7 +2749,7 @@ public class PartieAdversaires : MonoBehaviour
                                         {
                                                 winChakra = PEspace[i];
                                         }
-                                        else if (GameManager.Instance.G_Secret == true && (objectifElement[1] > chianteseul || objectifElement[2] > chianteseul2))
+                                        else if (GameManager.Instance.G_Secret == true && (objectifElement[0] > chianteseul || objectifElement[4] > chianteseul2))
                                         {
                                                 winChakra = PEspace[i];
                                         }
@@ -2762,11 +2762,11 @@ public class PartieAdversaires : MonoBehaviour
                 {
                         // Le transfert des Chakras cad que je ne l'ai pas dans ma liste
                 int nbchakraD =  joueur.ObtenirNombreDeChakrasParType(DepartPos / 12);
-                if (nbchakraD > 0 && winChakra == -1)
+                if (winChakra == -1)
                 {
                 foreach (GestionPositions.Position pos in positions)
                 {
-                        if (pos.Etat == 1 && pos.Cercle == (PEspace[i] / 12))
+                        if (nbchakraD > 0 && pos.Etat == 1 && pos.Cercle == (PEspace[i] / 12))
                         {
                         winChakra = PEspace[i];
                         break;
