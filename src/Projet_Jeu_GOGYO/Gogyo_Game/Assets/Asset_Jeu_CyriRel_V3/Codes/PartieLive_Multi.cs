@@ -647,6 +647,7 @@ public class PartieLive_Multi : NetworkBehaviour
         {
             Destroy(child.gameObject);
         }
+        panel_main.DetachChildren(); // les cartes détruites ne comptent plus dans la main
         StartCoroutine(RepositionnerMainAvecDelai());
         AfficherMainDuJoueur(0, false);
         Repositionne_Main(panel_main);
