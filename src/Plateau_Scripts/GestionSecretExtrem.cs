@@ -53,14 +53,14 @@ public class PartieSecret : MonoBehaviour
 
 
     // ===============================
-    //-- DÃ©but partie
+    //-- Début partie
     public void Start()
     {
         //Init
         Array.Fill(indiceChakra, 0);
     }
 
-    // Affiche le bouton des 2 cÃ´tÃ©s du joueur 
+    // Affiche le bouton des 2 côtés du joueur 
 
     public void DisplayActiveBouton()
     {
@@ -112,13 +112,13 @@ public class PartieSecret : MonoBehaviour
         //=====================================
         if (isActive_secret)
         {
-            // ðŸ”¹ ArrÃªter une ancienne coroutine si elle est encore en cours
+            // 🔹 Arrêter une ancienne coroutine si elle est encore en cours
             if (displaySecretCoroutine != null)
             {
                 StopCoroutine(displaySecretCoroutine);
             }
 
-            // ðŸ”¹ Lancer une nouvelle coroutine et stocker sa rÃ©fÃ©rence
+            // 🔹 Lancer une nouvelle coroutine et stocker sa référence
             displaySecretCoroutine = StartCoroutine(DisplayObjectifSecret());
         }
         else
@@ -150,16 +150,16 @@ public class PartieSecret : MonoBehaviour
             teime = 50f;
         }
         //-------------------------------------
-        // ici je dÃ©place le secret a gauche 
+        // ici je déplace le secret a gauche 
         RectTransform rectTransform = secret.GetComponent<RectTransform>();
         
         if (rectTransform != null)
         {
             Vector2 anchoredPos = rectTransform.anchoredPosition;
-            //Si c'est ton secret : je le met Ã  droite 
+            //Si c'est ton secret : je le met à droite 
             if (affichejoueur_secret == GameManager.Instance.G_ChoixPlayerTour)
             {
-                anchoredPos.x = 795f;  // Position X (Ã  droite)
+                anchoredPos.x = 795f;  // Position X (à droite)
                 if (GameManager.Instance.G_Multi)
                 {
                     PartieLive_Multi.Instance.DisplayExplain("");
@@ -171,7 +171,7 @@ public class PartieSecret : MonoBehaviour
             }
             else
             {
-                anchoredPos.x = -564f; // Position X (Ã  gauche)
+                anchoredPos.x = -564f; // Position X (à gauche)
                 secretBackground.SetActive(true);
             }
             rectTransform.anchoredPosition = anchoredPos;
@@ -212,7 +212,7 @@ public class PartieSecret : MonoBehaviour
     //-- VICTOIRE  EXTREM :
     //===================================================
     
-    // Entier qui indique l'elt qui est affichÃ©
+    // Entier qui indique l'elt qui est affiché
     private int[] indiceChakra = new int[5];
     
     // L'UI avec les deux elemnts 
@@ -255,13 +255,13 @@ public class PartieSecret : MonoBehaviour
         
         if (isActive_extrem)
         {
-            // ðŸ”¹ ArrÃªter une ancienne coroutine si elle est encore en cours
+            // 🔹 Arrêter une ancienne coroutine si elle est encore en cours
             if (displayExtremCoroutine != null)
             {
                 StopCoroutine(displayExtremCoroutine);
             }
 
-            // ðŸ”¹ Lancer une nouvelle coroutine et stocker sa rÃ©fÃ©rence
+            // 🔹 Lancer une nouvelle coroutine et stocker sa référence
             displayExtremCoroutine = StartCoroutine(DisplayObjectifExtrem());
         }
         else
@@ -284,16 +284,16 @@ public class PartieSecret : MonoBehaviour
             teime = 50f;
         }
         //------------------------------
-        // ici on dÃ©place le secret a gauche 
+        // ici on déplace le secret a gauche 
         RectTransform rectTransform = secret.GetComponent<RectTransform>();
 
         if (rectTransform != null)
         {
             Vector2 anchoredPos = rectTransform.anchoredPosition;
-            //Si c'est ton secret : je le met Ã  droite 
+            //Si c'est ton secret : je le met à droite 
             if (affichejoueur_extrem == GameManager.Instance.G_ChoixPlayerTour)
             {
-                anchoredPos.x = 795f;  // Position X (Ã  droite)
+                anchoredPos.x = 795f;  // Position X (à droite)
                 if (GameManager.Instance.G_Multi)
                 {
                     PartieLive_Multi.Instance.DisplayExplain("");
@@ -305,7 +305,7 @@ public class PartieSecret : MonoBehaviour
             }
             else
             {
-                anchoredPos.x = -564f; // Position X (Ã  gauche)
+                anchoredPos.x = -564f; // Position X (à gauche)
                 secretBackground.SetActive(true);
             }
             rectTransform.anchoredPosition = anchoredPos;

@@ -32,7 +32,7 @@ public class Transition_Plateau : MonoBehaviour
     public void RetourMenuNormal()
     {
         // ========================================
-        // Je prÃ©viens l'autre personne qui peux jouer que sa partie est terminÃ©
+        // Je préviens l'autre personne qui peux jouer que sa partie est terminé
         if (GameManager.Instance.G_Multi)
         {
             var pseudo = PartieLive_Multi.Instance.DisplayleBonElementNetwork(GameManager.Instance.G_ChoixPlayerTour);
@@ -48,10 +48,10 @@ public class Transition_Plateau : MonoBehaviour
         
         // Animation
         retourMenu.SetTrigger("Out");                       //-- Objectif
-        kun_IA_Fond.SetTrigger("OnOff");                    //-- Fond derriÃ¨re les Kun
+        kun_IA_Fond.SetTrigger("OnOff");                    //-- Fond derrière les Kun
         kun_IA.SetTrigger("OnOff");                         //-- Kun IA
         kun_Joueur.SetTrigger("OnOff");                     //-- Kun Player
-        coup_Speciaux.SetTrigger("OnOff");                  //-- Boutons Coups SpÃ©ciaux
+        coup_Speciaux.SetTrigger("OnOff");                  //-- Boutons Coups Spéciaux
         planche_Point.SetTrigger("OnOff");                  //-- Planche point
         
         //-- Transition
@@ -63,7 +63,7 @@ public class Transition_Plateau : MonoBehaviour
             PartieLive_Multi.Instance.ChangeLayer(22, GameManager.Instance.G_Winner);
             GameManager.Instance.G_Winner = -5;
         }
-        //Si on a gagnÃ© en IA
+        //Si on a gagné en IA
         else if (GameManager.Instance.G_Victory && !GameManager.Instance.G_Multi)
         {
             PartieLive.Instance.ChangeLayer(22, GameManager.Instance.G_Winner);
@@ -95,7 +95,7 @@ public class Transition_Plateau : MonoBehaviour
     }
 
     //=====================================================================
-    //-- Si Partie pas terminÃ©, on demande au joueur d'aquieser 
+    //-- Si Partie pas terminé, on demande au joueur d'aquieser 
     public void AttendreDecision()
     {
         if (GameManager.Instance.G_language == 0)

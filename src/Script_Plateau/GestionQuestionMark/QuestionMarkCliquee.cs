@@ -6,7 +6,7 @@ public class QuestionMarkCliquee : MonoBehaviour
     //-- Pour afficher 
     public QuestionMarkData questionMarkData;
     
-    // ---> 0 = PrÃ© Injection sinon Post la carte 
+    // ---> 0 = Pré Injection sinon Post la carte 
     private int isActivated = 0;
 
     public void Activate(int state)
@@ -16,14 +16,14 @@ public class QuestionMarkCliquee : MonoBehaviour
     
     void Update()
     {
-        if (Input.GetMouseButtonDown(0)) // DÃ©tecte un clic gauche
+        if (Input.GetMouseButtonDown(0)) // Détecte un clic gauche
         {
             DetectClick();
         }
     }
     
     //-------------------------------------------------
-    // ðŸ”¹ Fonction pour dÃ©tecter un clic sur le GameObject
+    // 🔹 Fonction pour détecter un clic sur le GameObject
     private void DetectClick()
     {
         Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
@@ -69,7 +69,7 @@ public class QuestionMarkCliquee : MonoBehaviour
                 
             }
             //------------------
-            // RÃ©cupÃ©rer un chakra (Carte MaÃ®tre Kiba)
+            // Récupérer un chakra (Carte Maître Kiba)
             else if (isActivated == 1)
             {
                 //Si c'est une partie online 
@@ -94,7 +94,7 @@ public class QuestionMarkCliquee : MonoBehaviour
             }
 
             //------------------
-            //RÃ©sister a une torture d'un chakra (Kisame) 
+            //Résister a une torture d'un chakra (Kisame) 
             else if (isActivated == 2)
             {
                 GestionMusicsSounds.Instance.PlaySound(12);
