@@ -164,7 +164,7 @@ namespace UnityEngine
     {
         internal Transform parentValue;
         internal List<Transform> children = new List<Transform>();
-        internal void childrenReset() => children = new List<Transform>();
+        internal void ResetChildren() => children = new List<Transform>();
         public Vector3 localPosition;
         public Quaternion localRotation = Quaternion.identity;
         public Vector3 localScale = Vector3.one;
@@ -218,7 +218,6 @@ namespace UnityEngine
             }
             return t;
         }
-        public Transform FindChild(string n) => Find(n);
 
         // Comme Unity : on parcourt par index, sans exception si un enfant s'en va pendant le parcours.
         public IEnumerator GetEnumerator()
@@ -266,7 +265,7 @@ namespace UnityEngine
 
     public class MonoBehaviour : Behaviour
     {
-        internal bool awoken, started, enabledCalled;
+        internal bool awoken, started;
 
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
         public Coroutine StartCoroutine(string methodName) =>

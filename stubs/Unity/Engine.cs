@@ -273,7 +273,6 @@ namespace UnityEngine
         // ---------------- Scènes
         public static void RegisterScene(int index, string name, Action build) => buildList[index] = (name, build);
         internal static int SceneIndex(string name) => buildList.First(kv => kv.Value.name == name).Key;
-        internal static string SceneName(int i) => buildList[i].name;
         internal static int SceneCount => buildList.Count;
 
         internal static AsyncOperation RequestLoad(int index)
@@ -377,7 +376,7 @@ namespace UnityEngine
                     var n = (Component)c.ShallowCopy();
                     n.gameObjectValue = g; n.destroyed = false; n.pendingDestroy = false;
                     if (n is MonoBehaviour mb) { mb.awoken = mb.started = false; }
-                    if (n is Transform t) { t.parentValue = null; t.childrenReset(); }
+                    if (n is Transform t) { t.parentValue = null; t.ResetChildren(); }
                     g.components.Add(n);
                     map[c] = n;
                 }

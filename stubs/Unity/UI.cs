@@ -42,14 +42,11 @@ namespace UnityEngine.EventSystems
 {
     public class UIBehaviour : MonoBehaviour { }
     public class BaseEventData { public BaseEventData(EventSystem es) { } }
-    public enum InputButton { Left, Right, Middle }
     public class PointerEventData : BaseEventData
     {
         public PointerEventData(EventSystem es) : base(es) { }
         public Vector2 position;
         public GameObject pointerPress, pointerEnter;
-        public InputButton button;
-        public GameObject pointerCurrentRaycast_gameObject;
     }
     public struct RaycastResult { public GameObject gameObject; }
     public interface IEventSystemHandler { }

@@ -9,7 +9,7 @@ public sealed class Game : IDisposable
     public readonly List<string> Log = new();
     readonly string prefs = Path.Combine(Path.GetTempPath(), "gogyo-prefs-" + Guid.NewGuid() + ".json");
 
-    public Game(bool keepPrefsFrom = false, string prefsFile = null)
+    public Game(string prefsFile = null)
     {
         if (prefsFile != null) prefs = prefsFile;
         Environment.SetEnvironmentVariable("GOGYO_PREFS", prefs);
