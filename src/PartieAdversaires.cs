@@ -46,7 +46,7 @@ public class PartieAdversaires : MonoBehaviour
                 Destroy(gameObject);
         }
 
-        public PartieAdversaires.Carte_Adv ObtenirDerniereCarte()
+        public Carte_Adv ObtenirDerniereCarte()
         {
                 if (mainadv.Count > 0)
                 {
@@ -62,7 +62,7 @@ public class PartieAdversaires : MonoBehaviour
                 {
                 if (pos.Cercle == element)
                 {
-                        if (pos.Etat == (1))
+                        if (pos.Etat == 1)
                         {
                         return true;
                         }
@@ -668,8 +668,7 @@ public class PartieAdversaires : MonoBehaviour
                                                 }
                                                 else if (robotrandom == 200 && TestChakraCount > 0) // Je cherche une case amie à doubler SI Double Case alors pas douvoir tous prendre
                                                 {
-                                                        int TestChakraCaseDoubleIsNow = 0;
-                                                        TestChakraCaseDoubleIsNow = TestCaseDouble(positiontroute - 100); // Avec le chakra c'est AVANT
+                                                        int TestChakraCaseDoubleIsNow = TestCaseDouble(positiontroute - 100); // Avec le chakra c'est AVANT
                                                         Debug.Log("J'ai déjà ce Chakra mais - casedouble :"+ TestChakraCaseDoubleIsNow);
                                                         if (TestChakraCaseDoubleIsNow > 0) 
                                                         {
@@ -1051,11 +1050,11 @@ public class PartieAdversaires : MonoBehaviour
                 GameManager.Instance.G_CarteChoixPlayer = name2;
                 PartieLive.Instance.AfficheCarteChoixAdversaire(2);
 
-                yield return new WaitForSecondsRealtime((BuildAdvtime));
+                yield return new WaitForSecondsRealtime(BuildAdvtime);
                 Vector3 lieuP = GestionPositions.Instance.ObtenirCoordonnees(resultat / 12, resultat % 12);
                 GameManager.Instance.G_CarteChoixPlayer = name1;
                 PartieLive.Instance.BougePerso(GameManager.Instance.G_Player[GameManager.Instance.G_JoueurActif], lieuP, name2);
-                yield return new WaitForSecondsRealtime((BuildAdvtime));
+                yield return new WaitForSecondsRealtime(BuildAdvtime);
                 PartieChakraKarma.Instance.Prepa_Double_Karma(false);
                 RemonteMainAdvesaire();
                 if (GameManager.Instance.G_Victory == false)
@@ -1074,7 +1073,7 @@ public class PartieAdversaires : MonoBehaviour
                 if (resultat > -1)
                 {
                         PartieLive.Instance.AfficheCarteChoixAdversaire(0);
-                        yield return new WaitForSecondsRealtime((BuildAdvtime));
+                        yield return new WaitForSecondsRealtime(BuildAdvtime);
                         if (GameManager.Instance.G_CarteChoixPlayer == "Karma_Transfert")
                         {
                                 PartieChakraKarma.Instance.Karma_Transfert(resultat-2);
@@ -1104,11 +1103,11 @@ public class PartieAdversaires : MonoBehaviour
                                 Vector3 lieuP = GestionPositions.Instance.ObtenirCoordonnees(resultat/ 12, resultat % 12);
                                 PartieLive.Instance.BougePerso(GameManager.Instance.G_Player[GameManager.Instance.G_JoueurActif], lieuP, "");
                         }
-                        yield return new WaitForSecondsRealtime((BuildAdvtime));
+                        yield return new WaitForSecondsRealtime(BuildAdvtime);
                 }
                 if (doubleChakras)
                 {
-                        yield return new WaitForSecondsRealtime((BuildAdvtime));
+                        yield return new WaitForSecondsRealtime(BuildAdvtime);
                         PartieChakraKarma.Instance.Prepa_Double_Chakra(false);
                         doubleChakras = false;
                 }
@@ -1414,14 +1413,14 @@ public class PartieAdversaires : MonoBehaviour
                         // Test SI je dois supprimer celui de l'adversaire
                 int chakralechercher = GameManager.Instance.G_JoueurActif * 5 +  DetectDoubleChakra[i];
                 List<GestionPositions.Position> Posi = GestionPositions.Instance.GetPositions();
-                int TestZeroDupreum = 0;
+                int TestZeroDuPremier = 0;
                 foreach (GestionPositions.Position pos in Posi)
                 {
                 if (pos.Cercle == DetectDoubleChakra[i])
                 {
-                        if (pos.Etat == (0))
+                        if (pos.Etat == 0)
                         {
-                                if (TestZeroDupreum == 1)
+                                if (TestZeroDuPremier == 1)
                                 {
                                 if (!DoubleCase.Contains(pos.Cercle * 12 + pos.CaseIndex))
                                 {
@@ -1429,9 +1428,9 @@ public class PartieAdversaires : MonoBehaviour
                                 break;
                                 }
                                 }
-                                if (TestZeroDupreum == 0)
+                                if (TestZeroDuPremier == 0)
                                 {
-                                        TestZeroDupreum = 1;
+                                        TestZeroDuPremier = 1;
                                 }
                         }
                 }
@@ -1652,22 +1651,22 @@ public class PartieAdversaires : MonoBehaviour
                                 {
                                         winMeI = (GameManager.Instance.G_JoueurActif * 5 + i);
                                         List<GestionPositions.Position> Posi = GestionPositions.Instance.GetPositions();
-                                        int TestZeroDupreum = 0;
+                                        int TestZeroDuPremier = 0;
                                         foreach (GestionPositions.Position pos in Posi)
                                         {
                                         if (pos.Cercle == i)
                                         {
-                                                if (pos.Etat == (0) ) 
+                                                if (pos.Etat == 0 ) 
                                                 {
-                                                if (TestZeroDupreum == 1 && !DoubleCase.Contains(pos.Cercle *12 + pos.CaseIndex))
+                                                if (TestZeroDuPremier == 1 && !DoubleCase.Contains(pos.Cercle *12 + pos.CaseIndex))
                                                 {
                                                 winCible = pos.Cercle *12 + pos.CaseIndex;
                                                 winAdvI = -1;
                                                 break;
                                                 }
-                                                if (TestZeroDupreum == 0)
+                                                if (TestZeroDuPremier == 0)
                                                 {
-                                                        TestZeroDupreum = 1;
+                                                        TestZeroDuPremier = 1;
                                                 }
                                                 }
                                         }
@@ -1806,11 +1805,11 @@ public class PartieAdversaires : MonoBehaviour
                         {
                         PartieLive.Instance.DisplayExplain(Bonneposition + " chakra restitution."); 
                         }                                
-                GestionCartes.Joueur chakraY = GestionCartes.Instance.joueurs[resultFinal / 5];
-                chakraY.RestituerChakra(resultFinal % 5);
+                GestionCartes.Joueur joueurArobot = GestionCartes.Instance.joueurs[resultFinal / 5];
+                joueurArobot.RestituerChakra(resultFinal % 5);
                 GestionPositions.Instance.ChangeEtat(possFinal / 12, possFinal % 12, 1);
                 PartieLive.Instance.RestitueChakra(possFinal / 12, possFinal % 12);
-                int nbremis = chakraY.ObtenirNombreDeChakrasParType(resultFinal % 5);
+                int nbremis = joueurArobot.ObtenirNombreDeChakrasParType(resultFinal % 5);
                 if (resultFinal / 5 == GameManager.Instance.G_ChoixPlayerTour)
                 {
                 PartieChakraKarma.Instance.UpdateKunJoueurText(resultFinal % 5, nbremis, 0);
@@ -2153,17 +2152,17 @@ public class PartieAdversaires : MonoBehaviour
                 {
                 if (i != GameManager.Instance.G_JoueurActif)
                 {
-                        GestionCartes.Joueur joueurAdvecaderodenir = GestionCartes.Instance.joueurs[i];
+                        GestionCartes.Joueur joueurArobot = GestionCartes.Instance.joueurs[i];
                         for (int j = 0; j < uk; j ++)
                         {     
-                                if (joueurAdvecaderodenir.ObtenirNombreDeChakrasParType(CaseJamaisVue[j]) >  0) // Eventuellement 1 ou 2 en secret 
+                                if (joueurArobot.ObtenirNombreDeChakrasParType(CaseJamaisVue[j]) >  0) // Eventuellement 1 ou 2 en secret 
                                 {
                                         CaseDoubleMachine.Add(new int[]{i, CaseJamaisVue[j]});
                                 }
                         }       
                         for (int j = 0; j < 5; j ++)   
                         {
-                                int nbchakrastest = joueurAdvecaderodenir.ObtenirNombreDeChakrasParType(j);  
+                                int nbchakrastest = joueurArobot.ObtenirNombreDeChakrasParType(j);  
                                 if (nbchakrastest > 0 &&  j == quicktest && GameManager.Instance.G_Secret == false)
                                 {
                                         winCibler = i * 5 + j;
@@ -2227,10 +2226,10 @@ public class PartieAdversaires : MonoBehaviour
                         if (quicktest > -1)
                         {
                                 winAdvI = quicktest;
-                                GestionCartes.Joueur WhousToWhat = GestionCartes.Instance.joueurs[winCibler / 5];
+                                GestionCartes.Joueur joueurArobot = GestionCartes.Instance.joueurs[winCibler / 5];
                                 for (int i = 0; i < 5; i ++)
                                 {
-                                        if (WhousToWhat.ObtenirNombreDeChakrasParType(i) == 0 && i != (winCibler % 5))
+                                        if (joueurArobot.ObtenirNombreDeChakrasParType(i) == 0 && i != (winCibler % 5))
                                         {
                                         nowown = i;
                                         }
@@ -2277,7 +2276,7 @@ public class PartieAdversaires : MonoBehaviour
                         if (winAdvI > -1)
                         {
                                 string Bonneposition = DisplayleBonElement(winAdvI);
-                                string Bonneposition2 = DisplayleBonElement((winCibler % 5));
+                                string Bonneposition2 = DisplayleBonElement(winCibler % 5);
                                 if (GameManager.Instance.G_language == 0 && quicktest < 0)
                                 {
                                 PartieLive.Instance.DisplayExplain("Echange un chakra " + Bonneposition + " contre un chakra " + Bonneposition2 + "."); 
@@ -2426,10 +2425,10 @@ public class PartieAdversaires : MonoBehaviour
                 {
                 if (i != GameManager.Instance.G_JoueurActif)
                 {
-                        GestionCartes.Joueur joueurAdvecaderodenir = GestionCartes.Instance.joueurs[i];
+                        GestionCartes.Joueur joueurArobot = GestionCartes.Instance.joueurs[i];
                         for (int j = 0; j < uk; j ++)
                         {     
-                                if (joueurAdvecaderodenir.ObtenirNombreDeChakrasParType(CaseJamaisVue[j]) >  0)
+                                if (joueurArobot.ObtenirNombreDeChakrasParType(CaseJamaisVue[j]) >  0)
                                 {
                                         CaseDoubleMachine.Add(new int[]{i, CaseJamaisVue[j]});
                                 }
@@ -2491,22 +2490,22 @@ public class PartieAdversaires : MonoBehaviour
                                 StartCoroutine(PartieChakraKarma.Instance.ActiveVfx(5, 5 + (winCibler / 5)));
                         }
                         GestionCartes.Joueur joueurArobot = GestionCartes.Instance.joueurs[winCibler / 5];
-                        int ontalkwith = joueurArobot.ObtenirNombreDeChakrasParType(winCibler % 5);
-                        if (ontalkwith > 0)
+                        int nbthistype = joueurArobot.ObtenirNombreDeChakrasParType(winCibler % 5);
+                        if (nbthistype > 0)
                         {
-                                ontalkwith --;
+                                nbthistype --;
                         }
                         if (winCibler / 5 == GameManager.Instance.G_ChoixPlayerTour)
                         {
-                                PartieChakraKarma.Instance.UpdateKunJoueurText(winCibler % 5, ontalkwith, 0);
+                                PartieChakraKarma.Instance.UpdateKunJoueurText(winCibler % 5, nbthistype, 0);
                         }
                         else
                         {
-                                PartieChakraKarma.Instance.UpdateKunText(GameManager.Instance.G_Player[winCibler / 5], winCibler % 5, ontalkwith.ToString());
+                                PartieChakraKarma.Instance.UpdateKunText(GameManager.Instance.G_Player[winCibler / 5], winCibler % 5, nbthistype.ToString());
                         }
                         joueur.EnleverChakra(winCibler % 5,joueurArobot);
-                        ontalkwith = joueur.ObtenirNombreDeChakrasParType(winCibler % 5);        
-                        PartieChakraKarma.Instance.UpdateKunText(GameManager.Instance.G_Player[GameManager.Instance.G_JoueurActif], winCibler % 5, ontalkwith.ToString());
+                        nbthistype = joueur.ObtenirNombreDeChakrasParType(winCibler % 5);        
+                        PartieChakraKarma.Instance.UpdateKunText(GameManager.Instance.G_Player[GameManager.Instance.G_JoueurActif], winCibler % 5, nbthistype.ToString());
                         Debug.Log("J'ai volé un Chakra : " + (winCibler % 5) + " - au joueur : " + (winCibler / 5));
                         return 1;      
                 }
@@ -2518,10 +2517,10 @@ public class PartieAdversaires : MonoBehaviour
                 List<int> DoubleCase = new List<int> {9,16,28,33,40,42,52,57};
                 int winChakra = -1;
                 int savecaseadv = -1;
-                int quixuz = -1;
+                int quicktestSensei = -1;
                 if (GameManager.Instance.G_Sensei / 5 == GameManager.Instance.G_Player[GameManager.Instance.G_JoueurActif])
                 {
-                        quixuz = GameManager.Instance.G_Sensei % 5;
+                        quicktestSensei = GameManager.Instance.G_Sensei % 5;
                 }
                 if (winmepossible > -1)
                 {
@@ -2623,7 +2622,7 @@ public class PartieAdversaires : MonoBehaviour
                         Debug.Log("Place du Sensei : " + GameManager.Instance.G_Sensei);
                         int ca1 = GestionPositions.Instance.ObtenirEtat(0,4);
                         int ca2 = GestionPositions.Instance.ObtenirEtat(0,5);
-                        if (ca1 == 0 && ca1 != posAdv && quixuz != 0)
+                        if (ca1 == 0 && ca1 != posAdv && quicktestSensei != 0)
                         {
                                 int Testwood = GestionCartes.Instance.joueurs[GameManager.Instance.G_JoueurActif].ObtenirNombreDeChakrasParType(0);
                                 if (ca2 == 1)
@@ -2637,7 +2636,7 @@ public class PartieAdversaires : MonoBehaviour
                         }
                         int ca3 = GestionPositions.Instance.ObtenirEtat(1,9);
                         int ca4 = GestionPositions.Instance.ObtenirEtat(1,10);
-                        if (ca3 == 0 && ca3 != posAdv && quixuz != 1)
+                        if (ca3 == 0 && ca3 != posAdv && quicktestSensei != 1)
                         {
                                 int Testfire =  GestionCartes.Instance.joueurs[GameManager.Instance.G_JoueurActif].ObtenirNombreDeChakrasParType(1);
                                 if (ca4 == 1)
@@ -2821,7 +2820,6 @@ public class PartieAdversaires : MonoBehaviour
 
         private void RemonteMainAdvesaire()
         {
-                int savecartecountthisturn = GestionCartes.Instance.joueurs[GameManager.Instance.G_JoueurActif].Main.Count;
                 GestionCartes.Instance.CompleterMainJoueur(GameManager.Instance.G_JoueurActif);
         }
 

@@ -140,18 +140,18 @@ public class PartieLive : MonoBehaviour
     }
     public void ContourWhitePerso(int indicejoueur)
     {
-        var spriteRenderer3 = playeranimatoroutline[GameManager.Instance.G_Player[indicejoueur]].gameObject.GetComponent<SpriteRenderer>();
-        if (spriteRenderer3 != null)
-            spriteRenderer3.color = Color.white;
+        var spriteRenderer = playeranimatoroutline[GameManager.Instance.G_Player[indicejoueur]].gameObject.GetComponent<SpriteRenderer>();
+        if (spriteRenderer != null)
+            spriteRenderer.color = Color.white;
         
         head_outline[GameManager.Instance.G_Player[indicejoueur]].color = Color.white;
     }
     
     public void ContourBlackPerso(int indicejoueur)
     {
-        var spriteRenderer3 = playeranimatoroutline[GameManager.Instance.G_Player[indicejoueur]].gameObject.GetComponent<SpriteRenderer>();
-        if (spriteRenderer3 != null)
-            spriteRenderer3.color = Color.black;
+        var spriteRenderer = playeranimatoroutline[GameManager.Instance.G_Player[indicejoueur]].gameObject.GetComponent<SpriteRenderer>();
+        if (spriteRenderer != null)
+            spriteRenderer.color = Color.black;
         
         head_outline[GameManager.Instance.G_Player[indicejoueur]].color = Color.black;
     }
@@ -180,12 +180,12 @@ public class PartieLive : MonoBehaviour
     
     private void TestMain()
     {
-        foreach (var c3 in GestionCartes.Instance.joueurs[GameManager.Instance.G_ChoixPlayerTour].Main)
+        foreach (var carte in GestionCartes.Instance.joueurs[GameManager.Instance.G_ChoixPlayerTour].Main)
         {
             bool trouve = false;
             foreach (Transform child in panel_main)
             {
-                if (child.gameObject.name.Contains(c3.Nom)) 
+                if (child.gameObject.name.Contains(carte.Nom)) 
                 {
                     trouve = true;
                     break;
@@ -194,7 +194,7 @@ public class PartieLive : MonoBehaviour
 
             if (!trouve)
             {
-                Debug.LogWarning($"!!! CATASTROPHE : Carte manquante -> {c3.Nom}");
+                Debug.LogWarning($"!!! CATASTROPHE : Carte manquante -> {carte.Nom}");
             }
         }
     }
@@ -429,10 +429,10 @@ public class PartieLive : MonoBehaviour
                 
                 if (qmarkTransform != null)
                 {
-                    SpriteRenderer spriteRenderer1 = qmarkTransform.GetComponent<SpriteRenderer>();
-                    if (spriteRenderer1 != null)
+                    SpriteRenderer spriteRenderer = qmarkTransform.GetComponent<SpriteRenderer>();
+                    if (spriteRenderer != null)
                     {
-                        spriteRenderer1.color = newColor;
+                        spriteRenderer.color = newColor;
                     }
                 }
                 
@@ -639,7 +639,7 @@ public class PartieLive : MonoBehaviour
                 }
             }
             
-            GameObject M_main1 = Instantiate(carte.Prefab, panel_defausse);
+            Instantiate(carte.Prefab, panel_defausse);
             Repositionne_Main(panel_defausse);            
         }
         
@@ -1399,10 +1399,10 @@ public class PartieLive : MonoBehaviour
             Transform qmarkTransform = questionInstance.transform.Find("Question_Mark_Sprite");
             if (qmarkTransform != null)
             {
-                SpriteRenderer spriteRenderer1 = qmarkTransform.GetComponent<SpriteRenderer>();
-                if (spriteRenderer1 != null && testvol == 0)
+                SpriteRenderer spriteRenderer = qmarkTransform.GetComponent<SpriteRenderer>();
+                if (spriteRenderer != null && testvol == 0)
                 {
-                    spriteRenderer1.color = newColor;
+                    spriteRenderer.color = newColor;
                 }
             }
         }
