@@ -141,13 +141,13 @@ public class PartieSecret : MonoBehaviour
     
     public IEnumerator DisplayObjectifSecret()
     {
-        float teime;
+        float duree;
         // Pour que l'Applis ne bug pas 
         //------------------------------------
-        teime = 5f;
+        duree = 5f;
         if (GameManager.Instance.G_Victory)
         {
-            teime = 50f;
+            duree = 50f;
         }
         //-------------------------------------
         // ici je déplace le secret a gauche 
@@ -191,7 +191,7 @@ public class PartieSecret : MonoBehaviour
             }
         }
         secret.SetActive(true);
-        yield return new WaitForSeconds(teime);
+        yield return new WaitForSeconds(duree);
         // Et on le cache 
         Cache_ObjectifSecret();
     }
@@ -274,14 +274,14 @@ public class PartieSecret : MonoBehaviour
     public IEnumerator DisplayObjectifExtrem()
     {
         
-        float teime;
+        float duree;
 
         // Pour que l'Applis ne bug pas 
         //------------------------------
-        teime = 5f;
+        duree = 5f;
         if (GameManager.Instance.G_Victory)
         {
-            teime = 50f;
+            duree = 50f;
         }
         //------------------------------
         // ici on déplace le secret a gauche 
@@ -324,7 +324,7 @@ public class PartieSecret : MonoBehaviour
             secret_txt[i].color = new Color(1f, 0.7f, 0.5f, 1f);  // Jaune-orange
         }
         secret.SetActive(true);
-        yield return new WaitForSeconds(teime);
+        yield return new WaitForSeconds(duree);
         // Et on le cache 
         Cache_ObjectifSecret();
     }

@@ -241,7 +241,7 @@ public class GestionMusicsSounds : MonoBehaviour
         foreach (int elem in selectedElements)
         {
             objective[elem] = 1;
-            (Instance.chakraDispo[elem])++;
+            Instance.chakraDispo[elem]++;
             remainingPoints--;
         }
 

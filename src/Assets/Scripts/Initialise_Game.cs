@@ -75,12 +75,11 @@ public class Initialise_Game : MonoBehaviour
         
         //Animations des cercles + Joueurs
         CerclesAnime();
-        var desiredPositions = GestionPositions.Instance.GetPositions();
-        foreach (GestionPositions.Position t in desiredPositions)
+        foreach (GestionPositions.Position pos in GestionPositions.Instance.GetPositions())
         {
-            if (t.Etat > 1)
+            if (pos.Etat > 1)
             {
-                PartieLive.Instance.PositionneJoueurs((t.Etat-2), t.Cercle, t.CaseIndex, t.Coordonnees.transform.position);
+                PartieLive.Instance.PositionneJoueurs((pos.Etat-2), pos.Cercle, pos.CaseIndex, pos.Coordonnees.transform.position);
             }
         }
         
@@ -98,15 +97,15 @@ public class Initialise_Game : MonoBehaviour
             GestionCartes.Joueur joueur = GestionCartes.Instance.joueurs[i];
             for (int j = 0; j < 5; j++)
             {
-                int t = joueur.ObtenirNombreDeChakrasParType(j);
+                int nbchakra = joueur.ObtenirNombreDeChakrasParType(j);
                 
                 if (i != GameManager.Instance.G_ChoixPlayerTour)
                 {
-                    PartieChakraKarma.Instance.UpdateKunText(GameManager.Instance.G_Player[i],j,t.ToString());
+                    PartieChakraKarma.Instance.UpdateKunText(GameManager.Instance.G_Player[i],j,nbchakra.ToString());
                 }
                 else
                 {
-                    PartieChakraKarma.Instance.UpdateKunJoueurText(j,t,0);
+                    PartieChakraKarma.Instance.UpdateKunJoueurText(j,nbchakra,0);
                 }
             }
                 
@@ -242,11 +241,11 @@ public class Initialise_Game : MonoBehaviour
     public void AssignePlaceJoueurs()
     {
         Random random = new Random();
-        HashSet<int> ints = new HashSet<int>();
+        HashSet<int> selectedPlayers = new HashSet<int>();
     
         GameManager.Instance.G_Player = new int[GameManager.Instance.G_NbPlayer];
 
-        ints.Add(GameManager.Instance.G_ChoixPlayer);
+        selectedPlayers.Add(GameManager.Instance.G_ChoixPlayer);
 
         for (int i = 0; i < GameManager.Instance.G_NbPlayer - 1; i++)
         {
@@ -254,10 +253,10 @@ public class Initialise_Game : MonoBehaviour
             do
             {
                 randomNum = random.Next(0, 5);
-            } while (ints.Contains(randomNum));
+            } while (selectedPlayers.Contains(randomNum));
 
             GameManager.Instance.G_Player[i] = randomNum;
-            ints.Add(randomNum);
+            selectedPlayers.Add(randomNum);
         }
 
         GameManager.Instance.G_Player[GameManager.Instance.G_NbPlayer - 1] = GameManager.Instance.G_ChoixPlayer;
@@ -309,16 +308,14 @@ public class Initialise_Game : MonoBehaviour
             {
                 var joueur = GestionCartes.Instance.joueurs[i];
                 nb_cards[GameManager.Instance.G_Player[i]].SetActive(true);
-                int x = joueur.Main.Count;
-                nb_cards_txt[GameManager.Instance.G_Player[i]].text = x.ToString();
+                nb_cards_txt[GameManager.Instance.G_Player[i]].text = joueur.Main.Count.ToString();
             }
             else
             {
-                var joueurr = GestionCartes.Instance.joueurs[i];
-                for (int j = 0; j < joueurr.Main.Count; j++)
+                var joueur = GestionCartes.Instance.joueurs[i];
+                for (int j = 0; j < joueur.Main.Count; j++)
                 {
-                    var oo = joueurr.Main[j];
-                    Debug.Log("Carte : " + oo.Nom);
+                    Debug.Log("Carte : " + joueur.Main[j].Nom);
                 }
             }
         }

@@ -1177,10 +1177,10 @@ public class PartieChakraKarma : MonoBehaviour
         {
             btn.interactable = state;
 
-            Bouton_Scale _boutonscale = btn.GetComponent<Bouton_Scale>();
-            if (_boutonscale != null)
+            Bouton_Scale boutonScale = btn.GetComponent<Bouton_Scale>();
+            if (boutonScale != null)
             {
-                _boutonscale.enabled = state;
+                boutonScale.enabled = state;
             }
 
         }
@@ -1287,12 +1287,10 @@ public class PartieChakraKarma : MonoBehaviour
             if (parent != null)
             {
                 GameObject root = kun.gameObject;
-                // Étape 2 : Déplacer l’objet
                 senseiback.transform.SetParent(parent);
 
                 // Définir la position locale pour le repositionner sous le nouveau parent
-                Vector3 newlocalPosition = parent.position;
-                senseiback.transform.position = newlocalPosition;
+                senseiback.transform.position = parent.position;
                 senseiback.transform.localScale = new Vector3(0.9f, 0.9f, 0.9f);
 
                 senseiback.SetActive(true);
