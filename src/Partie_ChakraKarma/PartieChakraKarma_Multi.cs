@@ -291,7 +291,7 @@ public class PartieChakraKarma_Multi : NetworkBehaviour
         {
             return; // Aucune carte volée (main vide ou pleine) : rien à transmettre
         }
-        string nomCarte = joueur.Main[id_carte_vol].Nom.ToString();
+        string nomCarte = joueur.Main[id_carte_vol].Nom;
         Debug.Log("Nom de la carte RECU : " + nomCarte);
         VolCarteClientRpc(playerId, playerCible, res, id_carte_vol, nomCarte); // Informer tous les clients
     }
@@ -1137,10 +1137,10 @@ public class PartieChakraKarma_Multi : NetworkBehaviour
 
         // Logique locale côté client
         GestionCartes.Joueur joueuractif = GestionCartes.Instance.joueurs[playerId];
-        int zactif = joueuractif.ObtenirNombreDeChakrasParType(elementId);
+        int nbchakraActif = joueuractif.ObtenirNombreDeChakrasParType(elementId);
 
         GestionCartes.Joueur joueur = GestionCartes.Instance.joueurs[playerCible];
-        int z = joueur.ObtenirNombreDeChakrasParType(elementCible);
+        int nbchakra = joueur.ObtenirNombreDeChakrasParType(elementCible);
 
         if (BlocSensei != elementId)
         {
@@ -1155,24 +1155,24 @@ public class PartieChakraKarma_Multi : NetworkBehaviour
         // Mettre à jour l'interface utilisateur sans toucher au réseau
         for (int j = 0; j < 5; j++)
         {
-            z = joueur.ObtenirNombreDeChakrasParType(j);
+            nbchakra = joueur.ObtenirNombreDeChakrasParType(j);
             if (playerCible != GameManager.Instance.G_ChoixPlayerTour)
             {
-                UpdateKunText(karma_playerCible, j, z.ToString());
+                UpdateKunText(karma_playerCible, j, nbchakra.ToString());
             }
             else
             {
-                UpdateKunJoueurText(j, z, 3);
+                UpdateKunJoueurText(j, nbchakra, 3);
             }
 
-            zactif = joueuractif.ObtenirNombreDeChakrasParType(j);
+            nbchakraActif = joueuractif.ObtenirNombreDeChakrasParType(j);
             if (playerId != GameManager.Instance.G_ChoixPlayerTour)
             {
-                UpdateKunText(karma_playerActif, j, zactif.ToString());
+                UpdateKunText(karma_playerActif, j, nbchakraActif.ToString());
             }
             else
             {
-                UpdateKunJoueurText(j, zactif, 3);
+                UpdateKunJoueurText(j, nbchakraActif, 3);
             }
         }
 
@@ -1312,7 +1312,7 @@ public class PartieChakraKarma_Multi : NetworkBehaviour
         List<GestionPositions.Position> positions = GestionPositions.Instance.GetPositions();
         foreach (var position in positions)
         {
-            if (position.Etat == (GameManager.Instance.G_Player[(GameManager.Instance.G_JoueurActif)] + 2))
+            if (position.Etat == (GameManager.Instance.G_Player[GameManager.Instance.G_JoueurActif] + 2))
             {
                 PartieLive_Multi.Instance.ChangeEtatSurCaseDouble(position.Cercle, position.CaseIndex, 10);
                 if (position.Cercle == 0 && position.CaseIndex == 4 && GameManager.Instance.G_Sensei >= 0)
@@ -1333,8 +1333,8 @@ public class PartieChakraKarma_Multi : NetworkBehaviour
         {
             if (position.Etat > 9)
             {
-                GestionPositions.Instance.ChangeEtat(position.Cercle, position.CaseIndex, (GameManager.Instance.G_Player[(GameManager.Instance.G_JoueurActif)] + 2));
-                PartieLive_Multi.Instance.ChangeEtatSurCaseDouble(position.Cercle, position.CaseIndex, (GameManager.Instance.G_Player[(GameManager.Instance.G_JoueurActif)] + 2));
+                GestionPositions.Instance.ChangeEtat(position.Cercle, position.CaseIndex, (GameManager.Instance.G_Player[GameManager.Instance.G_JoueurActif] + 2));
+                PartieLive_Multi.Instance.ChangeEtatSurCaseDouble(position.Cercle, position.CaseIndex, (GameManager.Instance.G_Player[GameManager.Instance.G_JoueurActif] + 2));
                 if (GameManager.Instance.G_JoueurActif == GameManager.Instance.G_ChoixPlayerTour)
                 {
                     Karma_Meditation();
@@ -1515,11 +1515,11 @@ public class PartieChakraKarma_Multi : NetworkBehaviour
         }
         else if (numpos == 2)
         {// LOOP
-            ParticleSystem psRenderer = Vfx[num].GetComponent<ParticleSystem>();
+            ParticleSystem ps = Vfx[num].GetComponent<ParticleSystem>();
 
-            if (psRenderer != null)
+            if (ps != null)
             {
-                var mainModule = psRenderer.main; // Obtenir le module principal
+                var mainModule = ps.main; // Obtenir le module principal
                 mainModule.loop = true;           // Définir la boucle
             }
 
@@ -1563,7 +1563,7 @@ public class PartieChakraKarma_Multi : NetworkBehaviour
                 switch (luj)
                 {
                     case 0:
-                        temp.x = (float)-12.5;
+                        temp.x = -12.5f;
                         temp.y = 0.6f;
                         break;
                     case 1:
@@ -1577,16 +1577,16 @@ public class PartieChakraKarma_Multi : NetworkBehaviour
                 switch (luj)
                 {
                     case 0:
-                        temp.x = (float)-11.8f;
-                        temp.y = (float)2.7f;
+                        temp.x = -11.8f;
+                        temp.y = 2.7f;
                         break;
                     case 1:
                         temp.x = -13f;
-                        temp.y = (float)-1.2;
+                        temp.y = -1.2f;
                         break;
                     case 2:
-                        temp.x = (float)-14.2;
-                        temp.y = (float)-5.1;
+                        temp.x = -14.2f;
+                        temp.y = -5.1f;
                         break;
                 }
             }
@@ -1595,20 +1595,20 @@ public class PartieChakraKarma_Multi : NetworkBehaviour
                 switch (luj)
                 {
                     case 0:
-                        temp.x = (float)-11.3;
-                        temp.y = (float)3.6;
+                        temp.x = -11.3f;
+                        temp.y = 3.6f;
                         break;
                     case 1:
-                        temp.x = (float)-12.6;
-                        temp.y = (float)0.2;
+                        temp.x = -12.6f;
+                        temp.y = 0.2f;
                         break;
                     case 2:
-                        temp.x = (float)-13.7;
-                        temp.y = (float)-3.4;
+                        temp.x = -13.7f;
+                        temp.y = -3.4f;
                         break;
                     case 3:
-                        temp.x = (float)-15.2;
-                        temp.y = (float)-8.5;
+                        temp.x = -15.2f;
+                        temp.y = -8.5f;
                         break;
                 }
             }
@@ -1831,8 +1831,8 @@ public class PartieChakraKarma_Multi : NetworkBehaviour
 
         for (int j = 0; j < 5; j++)
         {
-            int z = joueur.ObtenirNombreDeChakrasParType(j);
-            ChakraIA[j].text = z.ToString();
+            int nbchakra = joueur.ObtenirNombreDeChakrasParType(j);
+            ChakraIA[j].text = nbchakra.ToString();
             if (GameManager.Instance.G_Sensei / 5 == numjoueur && GameManager.Instance.G_Sensei % 5 == j)
             {
                 // Récupérer le parent du parent du parent

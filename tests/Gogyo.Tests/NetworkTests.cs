@@ -314,7 +314,6 @@ public class NetworkGameTests : IClassFixture<ApiServer>
         }
     }
 
-    // L'hôte finit son tour, le client passe le sien.
     // L'hôte finit son tour ; le client le voit commencer le sien.
     static void EndHostTurn(Game host, Peer client)
     {
@@ -392,8 +391,8 @@ public class NetworkGameTests : IClassFixture<ApiServer>
         using var g2 = client;
         var moi = GestionCartes.Instance.joueurs[0];
         var lui = GestionCartes.Instance.joueurs[1];
-        int hh = G.G_Player[0], ch = G.G_Player[1];
-        string kun = $"click {B}Kuns_IA/Kun_IA_{ch}";
+        int hostHero = G.G_Player[0], clientHero = G.G_Player[1];
+        string kun = $"click {B}Kuns_IA/Kun_IA_{clientHero}";
         var marks = host.Find("Decor/Question_Marks").transform;
 
         // Prendre un chakra, puis Restitution : il revient sur son cercle, chez les deux.
@@ -401,7 +400,7 @@ public class NetworkGameTests : IClassFixture<ApiServer>
         Give(host, "Yang1");
         PlayTo(host, "Yang1", chakra);
         Assert.True(Net.Until(() => moi.ObtenirNombreDeChakrasParType(chakra.Cercle) == 1, 10));
-        Sees(client, $"{B}Kuns_IA/Kun_IA_{hh}/Chakra_{chakra.Cercle} = \"1\"");
+        Sees(client, $"{B}Kuns_IA/Kun_IA_{hostHero}/Chakra_{chakra.Cercle} = \"1\"");
         Play(host, "Karma_Restitution");
         host.Do($"click {B}Kun_Joueur/Element_{chakra.Cercle}");
         Assert.True(Net.Until(() => marks.childCount > 0, 5));
@@ -409,7 +408,7 @@ public class NetworkGameTests : IClassFixture<ApiServer>
         host.Do("click Decor/Question_Marks/" + marks.GetChild(0).name);
         Assert.True(Net.Until(() => GestionPositions.Instance.ObtenirEtat(retour.Tmpcercle, retour.Tmpcaseindex) == 1, 10));
         Assert.Equal(0, moi.NombreTotalDeChakras());
-        Sees(client, $"{B}Kuns_IA/Kun_IA_{hh}/Chakra_{chakra.Cercle} = \"0\"");
+        Sees(client, $"{B}Kuns_IA/Kun_IA_{hostHero}/Chakra_{chakra.Cercle} = \"0\"");
         EndHostTurn(host, client);
         ClientTurn(client);
 
@@ -429,11 +428,11 @@ public class NetworkGameTests : IClassFixture<ApiServer>
         Assert.True(Net.Until(() => lui.Main.Count == 4 && moi.Main.Count == 5, 10));
         Sees(client, $"{B}Panel_Defausse/Card_Yang1_Main(Clone)");
         Assert.True(Net.Until(() => client.Count($"{B}Panel_Main/") == 4, 5));
-        var ici = GestionPositions.Instance.GetPositions().First(p => p.Etat == hh + 2);
-        var la = GestionPositions.Instance.GetPositions().First(p => p.Etat == ch + 2);
+        var ici = GestionPositions.Instance.GetPositions().First(p => p.Etat == hostHero + 2);
+        var la = GestionPositions.Instance.GetPositions().First(p => p.Etat == clientHero + 2);
         Play(host, "Karma_Transfert");
         host.Do(kun);
-        Assert.True(Net.Until(() => ici.Etat == ch + 2 && la.Etat == hh + 2, 10));
+        Assert.True(Net.Until(() => ici.Etat == clientHero + 2 && la.Etat == hostHero + 2, 10));
         host.Wait(2f);
         EndHostTurn(host, client);
         ClientTurn(client, pioche: "Yang1");
@@ -443,14 +442,14 @@ public class NetworkGameTests : IClassFixture<ApiServer>
         Give(host, "Yang1");
         PlayTo(host, "Yang1", chakra);
         Assert.True(Net.Until(() => moi.ObtenirNombreDeChakrasParType(chakra.Cercle) > 0, 10));
-        Sees(client, $"{B}Kuns_IA/Kun_IA_{hh}/Chakra_{chakra.Cercle} = \"{moi.ObtenirNombreDeChakrasParType(chakra.Cercle)}\"");
+        Sees(client, $"{B}Kuns_IA/Kun_IA_{hostHero}/Chakra_{chakra.Cercle} = \"{moi.ObtenirNombreDeChakrasParType(chakra.Cercle)}\"");
         EndHostTurn(host, client);
         var sien = NearChakra(host, 1);
         client.Do("wait 1");
         ClientMoves(client, "Yang1");
         Assert.True(Net.Until(() => lui.ObtenirNombreDeChakrasParType(sien.Cercle) > 0, 10));
         Sees(client, $"{B}Kun_Joueur/Element_{sien.Cercle}/Fond/Chakra = \"{lui.ObtenirNombreDeChakrasParType(sien.Cercle)}\"");
-        var texte = host.Find<TMP_Text>($"{B}Kuns_IA/Kun_IA_{ch}/Chakra_{sien.Cercle}");
+        var texte = host.Find<TMP_Text>($"{B}Kuns_IA/Kun_IA_{clientHero}/Chakra_{sien.Cercle}");
         Assert.True(Net.Until(() => texte.text == lui.ObtenirNombreDeChakrasParType(sien.Cercle).ToString(), 5));
         client.Do($"click {B}Bouton_FinDeTour");
         Assert.True(Net.Until(() => Initialise_Game_Multi.Instance.N_JoueurActif.Value == 0 && G.G_PointsparTour == 5, 10));
@@ -475,7 +474,7 @@ public class NetworkGameTests : IClassFixture<ApiServer>
         Main(0)[3] = GestionCartes.Instance.AjouterCarteParNom("Karma_Capture");
         PartieLive_Multi.Instance.EffacerMainDuJoueur(0);
         host.Wait(0.1f);
-        var depart = GestionPositions.Instance.GetPositions().First(p => p.Etat == hh + 2);
+        var depart = GestionPositions.Instance.GetPositions().First(p => p.Etat == hostHero + 2);
         host.Do($"click {B}Coups_Speciaux/Bouton_DoubleKarma");
         host.Do($"click {B}Panel_Main/Card_Karma_Sensei(Clone)");
         Sees(client, $"{B}Panel_Double_Karma/DoubleKarma_Txt = \"+4\"");
@@ -489,7 +488,7 @@ public class NetworkGameTests : IClassFixture<ApiServer>
         host.Do($"click {B}Panel_Main/Card_Karma_Capture(Clone)");
         Assert.True(Net.Until(() => marks.childCount > 0, 5));
         host.Do("click Decor/Question_Marks/" + marks.GetChild(0).name);
-        Assert.True(Net.Until(() => depart.Etat != hh + 2 && moi.Main.Count == 3, 10));
+        Assert.True(Net.Until(() => depart.Etat != hostHero + 2 && moi.Main.Count == 3, 10));
         Sees(client, $"{B}Panel_Defausse/Card_Karma_Capture(Clone)");
     }
 
@@ -513,23 +512,23 @@ public class NetworkGameTests : IClassFixture<ApiServer>
         using var g2 = client;
         var moi = GestionCartes.Instance.joueurs[0];
         var lui = GestionCartes.Instance.joueurs[1];
-        int hh = G.G_Player[0], ch = G.G_Player[1];
+        int hostHero = G.G_Player[0], clientHero = G.G_Player[1];
         var marks = host.Find("Decor/Question_Marks").transform;
 
         // Méditation : l'hôte, sur une case Ki (posé là par les appels réseau du jeu, avec sa jumelle de l'autre cercle),
         // va sur une autre case Ki libre ; le client voit son personnage y arriver. Puis l'hôte prend un chakra.
         var depart = new[] { (1, 4, 2, 9), (2, 4, 3, 4), (3, 6, 4, 9), (4, 4, 0, 9) }.First(k =>
-            new[] { GestionPositions.Instance.ObtenirEtat(k.Item1, k.Item2), GestionPositions.Instance.ObtenirEtat(k.Item3, k.Item4) }.All(v => v == 0 || v == hh + 2));
-        foreach (var ici in GestionPositions.Instance.GetPositions().Where(p => p.Etat == hh + 2).ToList()) PartieLive_Multi.Instance.ChangeEtatNetwork(ici.Cercle, ici.CaseIndex, 0);
-        PartieLive_Multi.Instance.ChangeEtatNetwork(depart.Item1, depart.Item2, hh + 2);
-        PartieLive_Multi.Instance.ChangeEtatNetwork(depart.Item3, depart.Item4, hh + 2);
-        Assert.True(Net.Until(() => GestionPositions.Instance.ObtenirEtat(depart.Item3, depart.Item4) == hh + 2, 5));
+            new[] { GestionPositions.Instance.ObtenirEtat(k.Item1, k.Item2), GestionPositions.Instance.ObtenirEtat(k.Item3, k.Item4) }.All(v => v == 0 || v == hostHero + 2));
+        foreach (var ici in GestionPositions.Instance.GetPositions().Where(p => p.Etat == hostHero + 2).ToList()) PartieLive_Multi.Instance.ChangeEtatNetwork(ici.Cercle, ici.CaseIndex, 0);
+        PartieLive_Multi.Instance.ChangeEtatNetwork(depart.Item1, depart.Item2, hostHero + 2);
+        PartieLive_Multi.Instance.ChangeEtatNetwork(depart.Item3, depart.Item4, hostHero + 2);
+        Assert.True(Net.Until(() => GestionPositions.Instance.ObtenirEtat(depart.Item3, depart.Item4) == hostHero + 2, 5));
         Play(host, "Karma_Meditation");
         Assert.True(Net.Until(() => marks.childCount > 0, 5));
         var ki = marks.GetChild(0).GetComponent<QuestionMarkCliquee>().questionMarkData;
         host.Do("click Decor/Question_Marks/" + marks.GetChild(0).name);
-        Assert.True(Net.Until(() => GestionPositions.Instance.ObtenirEtat(ki.Tmpcercle, ki.Tmpcaseindex) == hh + 2, 10));
-        Sees(client, $"[image] Decor/Players/Player_{hh}/Anim {GestionPositions.Instance.ObtenirCoordonnees(ki.Tmpcercle, ki.Tmpcaseindex)}");
+        Assert.True(Net.Until(() => GestionPositions.Instance.ObtenirEtat(ki.Tmpcercle, ki.Tmpcaseindex) == hostHero + 2, 10));
+        Sees(client, $"[image] Decor/Players/Player_{hostHero}/Anim {GestionPositions.Instance.ObtenirCoordonnees(ki.Tmpcercle, ki.Tmpcaseindex)}");
         Net.Until(() => false, 1.5f);
         var chakra = NearChakra(host, 0);
         int x = chakra.Cercle, dejaX = moi.ObtenirNombreDeChakrasParType(x);
@@ -549,7 +548,7 @@ public class NetworkGameTests : IClassFixture<ApiServer>
         // Échange : l'hôte donne un chakra de l'élément x contre un de l'élément a du client, chez les deux.
         int[] avant = { moi.ObtenirNombreDeChakrasParType(a), lui.ObtenirNombreDeChakrasParType(a), lui.ObtenirNombreDeChakrasParType(x) };
         Play(host, "Karma_Echange");
-        host.Do($"click {B}Kuns_IA/Kun_IA_{ch}");
+        host.Do($"click {B}Kuns_IA/Kun_IA_{clientHero}");
         host.Do($"click {B}Kun_Choix_IA/Element_{a}");
         host.Do($"click {B}Kun_Joueur/Element_{x}");
         Assert.True(Net.Until(() => moi.ObtenirNombreDeChakrasParType(a) == avant[0] + 1 && moi.ObtenirNombreDeChakrasParType(x) == dejaX, 10));
@@ -562,16 +561,16 @@ public class NetworkGameTests : IClassFixture<ApiServer>
         int m = Enumerable.Range(0, 5).First(t => lui.ObtenirNombreDeChakrasParType(t) == 0);
         client.Do($"click {B}Panel_Main/Card_Karma_Sensei(Clone)");
         client.Do($"click {B}Kun_Joueur/Element_{m}");
-        Assert.True(Net.Until(() => G.G_Sensei == ch * 5 + m && !host.Find("Decor/Sensei").activeSelf, 10));
+        Assert.True(Net.Until(() => G.G_Sensei == clientHero * 5 + m && !host.Find("Decor/Sensei").activeSelf, 10));
         client.Do("wait 1");
         client.Do($"click {B}Bouton_FinDeTour");
         Assert.True(Net.Until(() => Initialise_Game_Multi.Instance.N_JoueurActif.Value == 0 && G.G_PointsparTour == 5, 10));
         host.Wait(0.3f);
         int e = Enumerable.Range(0, 5).First(t => lui.ObtenirNombreDeChakrasParType(t) == 0 && t != m);
         Play(host, "Karma_Sensei");
-        host.Do($"click {B}Kuns_IA/Kun_IA_{ch}");
+        host.Do($"click {B}Kuns_IA/Kun_IA_{clientHero}");
         host.Do($"click {B}Kun_Choix_IA/Element_{e}");
-        Assert.True(Net.Until(() => G.G_Sensei == ch * 5 + e, 5));
+        Assert.True(Net.Until(() => G.G_Sensei == clientHero * 5 + e, 5));
         host.Wait(1f);
         EndHostTurn(host, client);
 

@@ -87,8 +87,7 @@ public class Initialise_Game_Multi : NetworkBehaviour
         GameManager.Instance.G_PointsparTour = 5;
         GameManager.Instance.G_DoubleKarma = 0;
         GameManager.Instance.G_CarteChoixPlayer = "";
-        ulong clientId = NetworkManager.Singleton.LocalClientId;
-        GameManager.Instance.G_ChoixPlayerTour = (int)clientId;
+        GameManager.Instance.G_ChoixPlayerTour = (int)NetworkManager.Singleton.LocalClientId;
         GameManager.Instance.G_NbPlayer = NetworkManager.Singleton.ConnectedClientsList.Count;
         GestionPositions.Instance.ResetPositions();   
         if (IsServer)
@@ -148,9 +147,9 @@ public class Initialise_Game_Multi : NetworkBehaviour
             {
                 playerCards.Add(receivedCards.Skip(i).Take(5).ToList());
             }            
-            int clientId2 = GameManager.Instance.G_ChoixPlayerTour;
-            Debug.Log($"Groupe {clientId2}: " + string.Join(", ", playerCards[clientId2 - 1]));
-            GestionCartes.Instance.CreerMainJoueur(clientId2, playerCards[clientId2 - 1]);
+            int playerId = GameManager.Instance.G_ChoixPlayerTour;
+            Debug.Log($"Groupe {playerId}: " + string.Join(", ", playerCards[playerId - 1]));
+            GestionCartes.Instance.CreerMainJoueur(playerId, playerCards[playerId - 1]);
         }
         GameManager.Instance.G_ChoixPlayer = GameManager.Instance.G_Player[GameManager.Instance.G_ChoixPlayerTour];
         CerclesAnime();
@@ -256,9 +255,9 @@ public class Initialise_Game_Multi : NetworkBehaviour
         if (!IsServer) return;
         for (int i = 0; i < GameManager.Instance.G_NbPlayer; i++)
         {
-            Dictionary<int, int> obj = GestionMusicsSounds.Instance.GetObjectifSecret(i);
-            int[] keys = obj.Keys.ToArray();
-            int[] values = obj.Values.ToArray();
+            Dictionary<int, int> objectifs = GestionMusicsSounds.Instance.GetObjectifSecret(i);
+            int[] keys = objectifs.Keys.ToArray();
+            int[] values = objectifs.Values.ToArray();
             ObjectifSecretClientRpc(i, keys, values);
         }
     }
@@ -267,12 +266,12 @@ public class Initialise_Game_Multi : NetworkBehaviour
     {
         if (IsServer) return;
 
-        Dictionary<int, int> obj = new Dictionary<int, int>();
+        Dictionary<int, int> objectifs = new Dictionary<int, int>();
         for (int i = 0; i < keys.Length; i++)
         {
-            obj[keys[i]] = values[i];
+            objectifs[keys[i]] = values[i];
         }
-        GestionMusicsSounds.Instance.PutObjectifSecret(playerId, obj);
+        GestionMusicsSounds.Instance.PutObjectifSecret(playerId, objectifs);
     }
     private void InitializeGameSettings()
     {
@@ -304,14 +303,14 @@ public class Initialise_Game_Multi : NetworkBehaviour
     }
     private void CerclesAnime()
     {
-        cercleWoods.GetComponent<Animator>().enabled = GameManager.Instance.G_Circle ? true : false;
-        cercleWoods_Sh.GetComponent<Animator>().enabled = GameManager.Instance.G_Circle ? true : false;
-        cercleFire.GetComponent<Animator>().enabled = GameManager.Instance.G_Circle ? true : false;
-        cercleFire_Sh.GetComponent<Animator>().enabled = GameManager.Instance.G_Circle ? true : false;
-        cercleEarth.GetComponent<Animator>().enabled = GameManager.Instance.G_Circle ? true : false;
-        cercleEarth_Sh.GetComponent<Animator>().enabled = GameManager.Instance.G_Circle ? true : false;
-        cercleWaterEcume.GetComponent<Animator>().enabled = GameManager.Instance.G_Circle ? true : false;
-        WaterMousse.SetActive(GameManager.Instance.G_Circle ? true : false);
+        cercleWoods.GetComponent<Animator>().enabled = GameManager.Instance.G_Circle;
+        cercleWoods_Sh.GetComponent<Animator>().enabled = GameManager.Instance.G_Circle;
+        cercleFire.GetComponent<Animator>().enabled = GameManager.Instance.G_Circle;
+        cercleFire_Sh.GetComponent<Animator>().enabled = GameManager.Instance.G_Circle;
+        cercleEarth.GetComponent<Animator>().enabled = GameManager.Instance.G_Circle;
+        cercleEarth_Sh.GetComponent<Animator>().enabled = GameManager.Instance.G_Circle;
+        cercleWaterEcume.GetComponent<Animator>().enabled = GameManager.Instance.G_Circle;
+        WaterMousse.SetActive(GameManager.Instance.G_Circle);
         if (GameManager.Instance.G_language == 0)
         {
             FindeTour_txt.text = "fin de tour";
@@ -466,8 +465,7 @@ public class Initialise_Game_Multi : NetworkBehaviour
     {
         if (GameManager.Instance.G_ChoixPlayerTour == playerId)
         {
-            FixedString512Bytes receivedCards = Gcard.Value;
-            List<string> receivedMain = receivedCards.ToString().Split('|').ToList();
+            List<string> receivedMain = Gcard.Value.ToString().Split('|').ToList();
             Debug.Log("Après assignation de Gcard.Value : " + string.Join(", ", receivedMain));
             GestionCartes.Instance.CreerMainJoueur(playerId, receivedMain);
             PartieLive_Multi.Instance.waitandsee = true;
@@ -538,9 +536,9 @@ public class Initialise_Game_Multi : NetworkBehaviour
         }
         GameManager.Instance.G_ChoixPlayer = GameManager.Instance.G_Player[0];
         Gplayer.Clear();
-        foreach (var toto in GameManager.Instance.G_Player)
+        foreach (var numjoueur in GameManager.Instance.G_Player)
         {
-            Gplayer.Add(toto);
+            Gplayer.Add(numjoueur);
         }
     }
     public void Display_NbCards()

@@ -40,8 +40,7 @@ public class Menu_Controller_Multi : NetworkBehaviour
 
     void Start()
     {
-        string localIPv4 = GetLocalIPAddress();
-        ipInputField.text = localIPv4;
+        ipInputField.text = GetLocalIPAddress();
 
         portInputField.text = "7777"; // valeur par défaut
     }

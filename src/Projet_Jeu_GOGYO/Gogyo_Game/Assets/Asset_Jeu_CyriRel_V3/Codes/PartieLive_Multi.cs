@@ -334,11 +334,11 @@ public class PartieLive_Multi : NetworkBehaviour
 
         // Retirer un chakra en priorité
         GestionCartes.ChakraFixe chakra = joueur.RecupererChakra(Npos / 12, 0);
-        int Indicechakra = (chakra != null) ? chakra.Indice : -1;
+        int chakraIndex = (chakra != null) ? chakra.Indice : -1;
         int nombreDeChakras = joueur.ObtenirNombreDeChakrasParType(Npos / 12);
         Debug.Log("Nombre de Chakras : " + nombreDeChakras);
 
-        RecupereChakraClientRpc(playerId, Nnumjoueur, Npos, Indicechakra, nombreDeChakras);
+        RecupereChakraClientRpc(playerId, Nnumjoueur, Npos, chakraIndex, nombreDeChakras);
     }
 
     [ClientRpc]
@@ -381,11 +381,11 @@ public class PartieLive_Multi : NetworkBehaviour
         if (!IsServer)
         {
             GestionCartes.ChakraFixe chakra = joueur.RecupererChakra(GameManager.Instance.positionOnChakra[0] / 12, indiceChakra);
-            int Indicechakra = (chakra != null) ? chakra.Indice : -1;
+            int chakraIndex = (chakra != null) ? chakra.Indice : -1;
 
-            if (Indicechakra != -1)
+            if (chakraIndex != -1)
             {
-                Debug.Log($"Chakra récupéré avec succès : indice {Indicechakra}");
+                Debug.Log($"Chakra récupéré avec succès : indice {chakraIndex}");
             }
             else
             {
@@ -999,7 +999,7 @@ public class PartieLive_Multi : NetworkBehaviour
             {
                 if (i == 0)
                 {
-                    cardPosition.y = -20 - (((numChild - 5) * 5));
+                    cardPosition.y = -20 - ((numChild - 5) * 5);
                 }
                 if (i == numChild - 1 && numChild != 1)
                 {
@@ -1027,44 +1027,44 @@ public class PartieLive_Multi : NetworkBehaviour
         pos = GestionPositions.Instance.ObtenirCoordonnees(cercle, inxcase);
 
         // Gestion des changements d'image
-        Vector3 tempchange = player[joueur].transform.localScale;
+        Vector3 scaleperso = player[joueur].transform.localScale;
         switch (cercle)
         {
             case 0:
-                tempchange.x = (inxcase > 4 && inxcase < 10) ? 1 : -1;
+                scaleperso.x = (inxcase > 4 && inxcase < 10) ? 1 : -1;
                 break;
             case 1:
-                tempchange.x = (inxcase > 2 && inxcase < 9) ? 1 : -1;
+                scaleperso.x = (inxcase > 2 && inxcase < 9) ? 1 : -1;
                 break;
             case 2:
-                tempchange.x = (inxcase > 4 && inxcase < 10) ? -1 : 1;
+                scaleperso.x = (inxcase > 4 && inxcase < 10) ? -1 : 1;
                 break;
             case 3:
-                tempchange.x = (inxcase > 1 && inxcase < 8) ? 1 : -1;
+                scaleperso.x = (inxcase > 1 && inxcase < 8) ? 1 : -1;
                 break;
             case 4:
-                tempchange.x = (inxcase > 2 && inxcase < 9) ? -1 : 1;
+                scaleperso.x = (inxcase > 2 && inxcase < 9) ? -1 : 1;
                 break;
         }
         if ((cercle == 4 && inxcase == 4) || (cercle == 0 && inxcase == 9))
         {
-            tempchange.x = -1;
+            scaleperso.x = -1;
         }
-        player[joueur].transform.localScale = tempchange;
+        player[joueur].transform.localScale = scaleperso;
 
         // Application de la nouvelle position au joueur
         player[joueur].transform.position = pos;
-        Tourne_Pseudo(joueur, tempchange);
+        Tourne_Pseudo(joueur, scaleperso);
     }
 
     public void Tourne_Pseudo(int joueur, Vector3 sens)
     {
-        Vector3 tempchange = Pseudo_txt[joueur].transform.localScale;
-        tempchange.x = -sens.x;
-        Pseudo_txt[joueur].transform.localScale = tempchange;
-        Vector3 tempchange2 = Pseudo_Outline_txt[joueur].transform.localScale;
-        tempchange2.x = -sens.x;
-        Pseudo_Outline_txt[joueur].transform.localScale = tempchange2;
+        Vector3 textscale = Pseudo_txt[joueur].transform.localScale;
+        textscale.x = -sens.x;
+        Pseudo_txt[joueur].transform.localScale = textscale;
+        Vector3 textscaleOutline = Pseudo_Outline_txt[joueur].transform.localScale;
+        textscaleOutline.x = -sens.x;
+        Pseudo_Outline_txt[joueur].transform.localScale = textscaleOutline;
 
     }
 
@@ -1186,12 +1186,12 @@ public class PartieLive_Multi : NetworkBehaviour
 
     //POSITION NETWORK
     [ServerRpc(RequireOwnership = false)]
-    public void PositionPersoServerRpc(int phase, int playerId, int Ncercle, int Nindex, Vector3 pos, string NcardName, int NdoubleKarma)
+    public void PositionPersoServerRpc(int phase, int Nnumjoueur, int Ncercle, int Nindex, Vector3 pos, string NcardName, int NdoubleKarma)
     {
-        PositionPersoClientRpc(phase, playerId, Ncercle, Nindex, pos, NcardName, NdoubleKarma);
+        PositionPersoClientRpc(phase, Nnumjoueur, Ncercle, Nindex, pos, NcardName, NdoubleKarma);
     }
     [ClientRpc]
-    public void PositionPersoClientRpc(int phase, int playerId, int Ncercle, int Nindex, Vector3 pos, string NcardName, int NdoubleKarma)
+    public void PositionPersoClientRpc(int phase, int Nnumjoueur, int Ncercle, int Nindex, Vector3 pos, string NcardName, int NdoubleKarma)
     {
         if (phase == 1) // Phase 1 : Efface Ancien Chakra
         {
@@ -1199,7 +1199,7 @@ public class PartieLive_Multi : NetworkBehaviour
         }
         else if (phase == 2) // Phase 2 : Positionne Perso
         {
-            GestionPositions.Instance.ChangeEtat(Ncercle, Nindex, playerId + 2);
+            GestionPositions.Instance.ChangeEtat(Ncercle, Nindex, Nnumjoueur + 2);
             VerifieSiChakra(Ncercle, Nindex);
         }
         if (phase == 1) // Rétablit PositionOut Double
@@ -1208,8 +1208,8 @@ public class PartieLive_Multi : NetworkBehaviour
         }
         else if (phase == 2) // Positionne Perso Double
         {
-            ChangeEtatSurCaseDouble(Ncercle, Nindex, playerId + 2);
-            PositionneJoueurs(playerId, Ncercle, Nindex, pos);
+            ChangeEtatSurCaseDouble(Ncercle, Nindex, Nnumjoueur + 2);
+            PositionneJoueurs(Nnumjoueur, Ncercle, Nindex, pos);
         }
         // Position KARMA_MEDITATION
         if (NcardName == "Karma_Meditation" && NdoubleKarma == 0)
@@ -1543,7 +1543,6 @@ public class PartieLive_Multi : NetworkBehaviour
         {
             if (position.Etat == 1)
             {
-                // Instantiate returns a GameObject, not a Position.
                 GameObject chakraInstance = Instantiate(
                     chakra[position.Cercle],
                     position.Coordonnees.transform.position,
