@@ -233,14 +233,16 @@ public class NetworkGameTests : IClassFixture<ApiServer>
         host.Do("click Decor/Question_Marks/" + qm.name);
     }
 
-    // L'hôte a déjà ces chakras (types), puis en prend un sur le plateau par un vrai déplacement.
-    static GestionPositions.Position CollectAndWin(Game host, Func<int, bool> dejaPris)
+    // L'hôte a déjà ces chakras (types), puis en prend un sur le plateau par un vrai déplacement (et choisit aussitôt la carte "ensuite").
+    static GestionPositions.Position CollectAndWin(Game host, Func<int, bool> dejaPris, string ensuite = null)
     {
         var chakra = NearChakra(host, 0);
         var moi = GestionCartes.Instance.joueurs[0];
         for (int t = 0; t < 5; t++) if (dejaPris(t) && t != chakra.Cercle) moi.RecupererChakra(t, 1);
+        if (ensuite != null) Main(0)[3] = GestionCartes.Instance.AjouterCarteParNom(ensuite);
         Give(host, "Yang1");
         PlayTo(host, "Yang1", chakra);
+        if (ensuite != null) { host.Wait(0.1f); host.Do($"click {B}Panel_Main/Card_{ensuite}(Clone)"); }   // pendant que le chakra vole vers le socle
         Assert.True(Net.Until(() => moi.ObtenirNombreDeChakrasParType(chakra.Cercle) > 0 && G.G_Victory, 10));
         return chakra;
     }
@@ -251,7 +253,7 @@ public class NetworkGameTests : IClassFixture<ApiServer>
         var (host, client) = Start(0, out var h, out var c);
         using var _ = host;
         using var __ = client;
-        var chakra = CollectAndWin(host, t => true);
+        var chakra = CollectAndWin(host, t => true, "Yin1");
         Assert.Equal(0, GestionPositions.Instance.ObtenirEtat(chakra.Cercle, chakra.CaseIndex));
         var gagnant = PartieLive_Multi.Instance.DisplayleBonElementNetwork(G.G_Player[0]);
         client.Mark();

@@ -73,12 +73,12 @@ public static class Solo
             .Select(t => t.GetComponent<QuestionMarkCliquee>().questionMarkData).Select(d => d.Tmpcercle * 12 + d.Tmpcaseindex).OrderBy(c => c).ToArray();
     }
 
-    public static void ClickMark(Game game, int code)
+    public static void ClickMark(Game game, int code, float attente = 1.5f)
     {
         var q = game.Find("Decor/Question_Marks").transform.Cast<Transform>()
             .First(t => t.GetComponent<QuestionMarkCliquee>().questionMarkData is var d && d.Tmpcercle * 12 + d.Tmpcaseindex == code);
         game.Do("click " + Driver.Path(q.gameObject));
-        game.Wait(1.5f);
+        game.Wait(attente);
     }
 
     // Le joueur a les éléments 1 à 4 ; un Yang1 l'arrête devant le chakra de l'élément 0 (case 2), qu'il prend.

@@ -64,6 +64,14 @@ public class SoloTests
         Card(game, "Yang5");
         Assert.Equal("Vous dépassez la limite des 5 points !", Text(game, "Explain_Txt"));
         Assert.Empty(Marks(game));
+
+        Board(new() { [0] = 4 }, 6);
+        Card(game, "Yang1");
+        ClickMark(game, 5, 0.1f);            // s'arrête devant le chakra de la case 6, qui vole vers le socle
+        Card(game, "Yin1");                  // la carte suivante, choisie pendant ce vol
+        game.Wait(1.5f);
+        Assert.Equal(1, Moi.ObtenirNombreDeChakrasParType(0));
+        Assert.Equal("1", Text(game, "Kun_Joueur/Element_0/Fond/Chakra"));
     }
 
     [Fact]

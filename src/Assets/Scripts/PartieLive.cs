@@ -261,21 +261,21 @@ public class PartieLive : MonoBehaviour
         
         GestionPositions.Instance.ChangeEtat(GameManager.Instance.positionOnChakra[0] / 12,GameManager.Instance.positionOnChakra[0] % 12, 0);
         
-        StartCoroutine(Delay_RecupereChakra(numjoueur, indicejoueur));
+        StartCoroutine(Delay_RecupereChakra(numjoueur, indicejoueur, GameManager.Instance.positionOnChakra[0]));
         
     }
     
     
     
-    private IEnumerator Delay_RecupereChakra(int numjoueur, int indicejoueur)
+    private IEnumerator Delay_RecupereChakra(int numjoueur, int indicejoueur, int poschakra)
     {
 
         yield return new WaitForSeconds(1.0f);
         
         GestionCartes.Joueur joueur = GestionCartes.Instance.joueurs[indicejoueur];
         
-        Debug.Log("RECUPERE Chakra : " + GameManager.Instance.positionOnChakra[0].ToString());
-        GestionCartes.ChakraFixe chakra = joueur.RecupererChakra(GameManager.Instance.positionOnChakra[0] / 12, 0);
+        Debug.Log("RECUPERE Chakra : " + poschakra.ToString());
+        GestionCartes.ChakraFixe chakra = joueur.RecupererChakra(poschakra / 12, 0);
 
         int chakraIndex = chakra != null ? chakra.Indice : -1; // -1 signifie qu'aucun chakra n'a été récupéré
 
@@ -288,13 +288,13 @@ public class PartieLive : MonoBehaviour
             Debug.Log("Impossible de récupérer un chakra de ce type.");
         }
         
-        int res = joueur.ObtenirNombreDeChakrasParType(GameManager.Instance.positionOnChakra[0] / 12);
+        int res = joueur.ObtenirNombreDeChakrasParType(poschakra / 12);
         
         if(numjoueur == GameManager.Instance.G_ChoixPlayer)
         {
-            PartieChakraKarma.Instance.UpdateKunJoueurText(GameManager.Instance.positionOnChakra[0] / 12, res, 0);
+            PartieChakraKarma.Instance.UpdateKunJoueurText(poschakra / 12, res, 0);
         }else{
-            PartieChakraKarma.Instance.UpdateKunText(numjoueur, GameManager.Instance.positionOnChakra[0] / 12, res.ToString());
+            PartieChakraKarma.Instance.UpdateKunText(numjoueur, poschakra / 12, res.ToString());
         }
         
         if(GameManager.Instance.G_Secret == true && numjoueur == GameManager.Instance.G_ChoixPlayer)

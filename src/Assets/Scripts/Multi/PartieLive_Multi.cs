@@ -369,10 +369,10 @@ public class PartieLive_Multi : NetworkBehaviour
         WriteSafe(GameManager.Instance.positionOnChakra, 0, Npos);
 
         //--- DELAI DE R2CUPERE ----
-        StartCoroutine(Delay_RecupereChakra(Nnumjoueur, playerId, indiceChakra, nombreDeChakras));
+        StartCoroutine(Delay_RecupereChakra(Nnumjoueur, playerId, indiceChakra, nombreDeChakras, Npos));
     }
 
-    public IEnumerator Delay_RecupereChakra(int numjoueur, int indicejoueur, int indiceChakra, int nombreDeChakras)
+    public IEnumerator Delay_RecupereChakra(int numjoueur, int indicejoueur, int indiceChakra, int nombreDeChakras, int Npos)
     {
         yield return new WaitForSeconds(1);//1 seconde
 
@@ -380,7 +380,7 @@ public class PartieLive_Multi : NetworkBehaviour
         // Retirer un chakra en priorité
         if (!IsServer)
         {
-            GestionCartes.ChakraFixe chakra = joueur.RecupererChakra(GameManager.Instance.positionOnChakra[0] / 12, indiceChakra);
+            GestionCartes.ChakraFixe chakra = joueur.RecupererChakra(Npos / 12, indiceChakra);
             int chakraIndex = (chakra != null) ? chakra.Indice : -1;
 
             if (chakraIndex != -1)
@@ -396,11 +396,11 @@ public class PartieLive_Multi : NetworkBehaviour
         //Mets à Jour SC_Chakra_KunJoueur  
         if (numjoueur == GameManager.Instance.G_ChoixPlayer)
         {
-            PartieChakraKarma_Multi.Instance.UpdateKunJoueurText(GameManager.Instance.positionOnChakra[0] / 12, nombreDeChakras, 0);
+            PartieChakraKarma_Multi.Instance.UpdateKunJoueurText(Npos / 12, nombreDeChakras, 0);
         }
         else //adversaire(s)
         {
-            PartieChakraKarma_Multi.Instance.UpdateKunText(numjoueur, GameManager.Instance.positionOnChakra[0] / 12, nombreDeChakras.ToString());
+            PartieChakraKarma_Multi.Instance.UpdateKunText(numjoueur, Npos / 12, nombreDeChakras.ToString());
 
         }
 
